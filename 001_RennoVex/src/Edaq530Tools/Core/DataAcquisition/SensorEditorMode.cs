@@ -1,0 +1,4 @@
+namespace Edaq530Tools
+{
+    public enum SensorEditorMode { Calibrate, Edit }
+}

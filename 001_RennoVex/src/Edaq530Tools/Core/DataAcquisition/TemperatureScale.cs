@@ -1,0 +1,4 @@
+namespace Noise.DataAcquisition
+{
+    public enum TemperatureScale { Celsius, Kelvin }
+}

@@ -1,0 +1,8 @@
+namespace Noise.DataAcquisition
+{
+    public enum LevelCrossingDirection
+    {
+        Down,
+        Up
+    }
+}

@@ -1,0 +1,7 @@
+namespace RennoVex.Controls
+{
+    /// <summary>
+    /// Defines the types of axes.
+    /// </summary>
+    public enum AxisType { X, Y }
+}

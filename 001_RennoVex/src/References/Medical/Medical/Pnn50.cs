@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+namespace RennoVex.Medical
+{
+    /// <summary>
+    /// Represents the percentage of successive differences which are longer than 50 ms
+    /// in the analyzed interval sequence.
+    /// </summary>
+    public class Pnn50 : SuccessiveDifferenceParameter
+    {
+        public Pnn50()
+            : base()
+        {
+            unit = "%";
+            name = "PNN50 (percentage of successive differences longer than 50 ms)";
+            value = double.NaN;
+        }
+
+        #region Parameter evaluation
+
+        public override double Evaluate(IList<double> intervals)
+        {
+            double thr = (unit == "ms") ? 50 : 0.05;
+            double sum = 0;
+            for (int index = 0; index < intervals.Count; index++)
+            {
+                if (intervals[index] > thr) sum++;
+            }
+            value = sum / intervals.Count * 100;
+            return value;
+        }
+
+        #endregion
+    }
+}

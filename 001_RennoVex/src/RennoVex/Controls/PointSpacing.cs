@@ -1,0 +1,11 @@
+using System.Diagnostics.CodeAnalysis;
+using RennoVex.Mathematics;
+
+namespace RennoVex.Controls
+{
+    public enum PointSpacing
+    {
+        Even,
+        Uneven,
+    }
+}

@@ -1,0 +1,4 @@
+namespace RennoVex.Controls
+{
+    public delegate void ViewStateChangedEventHandler(object sender, ViewStateChangedEventArgs e);
+}

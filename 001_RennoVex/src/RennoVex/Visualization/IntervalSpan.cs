@@ -1,0 +1,8 @@
+namespace RennoVex.Medical
+{
+    public enum IntervalSpan
+    {
+        FromPrevious,
+        ToNext
+    }
+}

@@ -1,0 +1,1 @@
+public enum LevelCrossingDirection { Down = 0, Up = 1 }

@@ -1,0 +1,7 @@
+namespace RennoVex.GnuPlot {
+    public enum AxisType {
+        X,
+        Y,
+        Z
+    }
+}

@@ -1,0 +1,445 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using FTD2XX_NET;
+
+namespace Noise.DataAcquisition
+{
+  /// <summary>
+  /// A managed wrapper for Ftdi communication, using the <c>FTD2XX_NET</c> driver library.
+  /// </summary>
+  public class Ftdi : FTDI, ISerialPort
+  {
+    protected string description;
+    protected string serialNumber;
+    protected int baudRate = 57600;
+    protected int readTimeout = 1000, writeTimeout = 1000;
+    protected Handshake handshake;
+    protected int dataBits = 8;
+    protected Parity parity;
+    protected StopBits stopBits = StopBits.Two;
+    protected FT_STATUS status;
+    protected object syncRoot = new object();
+
+    /// <summary>
+    /// Constructor for an Ftdi device attached to an unspecified port.
+    /// </summary>
+    public Ftdi()
+      : base()
+    { }
+
+    /// <summary>
+    /// Constructor for an Ftdi device attached to a port specified by its serial number.
+    /// </summary>
+    /// <param name="serialNumber">The serial number of the device.</param>
+    public Ftdi(string serialNumber)
+      : base()
+    { this.serialNumber = serialNumber; }
+
+    /// <summary>
+    /// Gets and sets the baud rate.
+    /// </summary>
+    public int BaudRate
+    {
+      get { return baudRate; }
+      set
+      {
+        baudRate = value;
+        status = this.SetBaudRate((uint)baudRate);
+        CheckStatus(true);
+      }
+    }
+
+    /// <summary>
+    /// Gets the number of bytes in the received data buffer.
+    /// </summary>
+    public int BytesToRead
+    {
+      get
+      {
+        uint ltemp = 0;
+        status = GetRxBytesAvailable(ref ltemp);
+        CheckStatus(true);
+        return (int)ltemp;
+      }
+    }
+
+    /// <summary>
+    /// Gets the number of bytes in the transmit buffer.
+    /// </summary>
+    public int BytesToWrite
+    {
+      get
+      {
+        uint ltemp = 0;
+        status = GetTxBytesWaiting(ref ltemp);
+        CheckStatus(true);
+        return (int)ltemp;
+      }
+    }
+
+    /// <summary>
+    /// Gets and sets the number of data bits.
+    /// </summary>
+    public int DataBits
+    {
+      get { return dataBits; }
+      set { dataBits = value; SetTransmission(); }
+    }
+
+    /// <summary>
+    /// Gets the device description.
+    /// </summary>
+    public string Description
+    {
+      get
+      {
+        if (IsOpen)
+        {
+          status = GetDescription(ref description);
+          CheckStatus(true);
+        }
+        else
+          description = null;
+
+        return description;
+      }
+    }
+
+    /// <summary>
+    /// Gets and sets the handshake protocol for this connection.
+    /// </summary>
+    public Handshake Handshake
+    {
+      get { return handshake; }
+      set
+      {
+        handshake = value;
+        ushort flowctrl;
+        switch (handshake)
+        {
+        case Handshake.None: flowctrl = 0x0; break;
+        case Handshake.RequestToSend: flowctrl = 0x100; break;
+        case Handshake.RequestToSendXOnXOff:
+          throw new InvalidOperationException("RequestToSendXOnXOff mode is not supported in this class.");
+        case Handshake.XOnXOff: flowctrl = 0x400; break;
+        default: flowctrl = 0x0; break;
+        }
+        status = SetFlowControl(flowctrl, 0, 0);
+        CheckStatus(true);
+      }
+    }
+
+    /// <summary>
+    /// Gets the Ftdi device identifier.
+    /// </summary>
+    /// <remarks>
+    /// The identifier is in the form:
+    /// <item>
+    /// <term> 0x(8) Location ID </term>
+    /// <term> 0x(4) Serial Number </term>
+    /// <term> 0x(4) Device ID </term>
+    /// </item>
+    /// For an FT232H, an example ID is:
+    /// <item>
+    /// the Product ID is 0x6010,<br />
+    /// the Vendor ID is 0x0403 (for FTDI),<br />
+    /// the Serial Number is FTYE000Q,<br />
+    /// the Description is EDAQ4,<br />
+    /// the Location ID of the USB connector could be, for instance, 0x3006000
+    /// (for port 'USB3' on the PC),<br />
+    /// the returned Device ID is 0x4036010.
+    /// </item>
+    /// </remarks>
+    public int ID
+    {
+      get
+      {
+        if (IsOpen)
+        {
+          uint ID = 0;
+          status = GetDeviceID(ref ID);
+          CheckStatus(true);
+          return (int)ID;
+        }
+        else
+          return -1;
+      }
+    }
+
+    /// <summary>
+    /// Gets and sets the type of parity checking protocol.
+    /// </summary>
+    public Parity Parity
+    {
+      get { return parity; }
+      set { parity = value; SetTransmission(); }
+    }
+
+    /// <summary>
+    /// Gets and sets the time-out for a read operation. The property is not functional
+    /// if the port's internal <c>Read</c> method is used. Then the <c>readTimeout</c>
+    /// argument of that method determines the timeout.
+    /// </summary>
+    public int ReadTimeout
+    {
+      get { return readTimeout; }
+      set
+      {
+        readTimeout = value;
+        status = SetTimeouts((uint)readTimeout, (uint)writeTimeout);
+        CheckStatus(true);
+      }
+    }
+
+    /// <summary>
+    /// Gets and sets the serial number.
+    /// </summary>
+    public string SerialNumber
+    {
+      get
+      {
+        if (IsOpen)
+        {
+          status = GetSerialNumber(ref serialNumber);
+          CheckStatus(true);
+        }
+        else
+          serialNumber = null;
+
+        return serialNumber;
+      }
+      set { serialNumber = value; }
+    }
+
+    /// <summary>
+    /// Gets the base's property status.
+    /// </summary>
+    public new FT_STATUS Status
+    {
+      get { return status; }
+    }
+
+    /// <summary>
+    /// Gets and sets the number of stop bits.
+    /// </summary>
+    public StopBits StopBits
+    {
+      get { return stopBits; }
+      set { stopBits = value; SetTransmission(); }
+    }
+
+    public object SyncRoot
+    {
+      get { return syncRoot; }
+    }
+
+    /// <summary>
+    /// Gets and sets the time-out for a write operation.
+    /// </summary>
+    public int WriteTimeout
+    {
+      get { return writeTimeout; }
+      set
+      {
+        writeTimeout = value;
+        status = SetTimeouts((uint)readTimeout, (uint)writeTimeout);
+        CheckStatus(true);
+      }
+    }
+
+    /// <summary>
+    /// Checks the property status.
+    /// </summary>
+    /// <param name="throwException">if set to <c>true</c> throw an exception if the check fails.</param>
+    /// <returns><c>true</c>, if the property status is OK, <c>false</c> otherwise.</returns>
+    public bool CheckStatus(bool throwException)
+    {
+      bool stat = status == FT_STATUS.FT_OK;
+      string exc = status.ToString().Replace('_', '-');
+      if (!stat)
+        if (throwException)
+        {
+          Exception e = new IOException("Ftdi error: " + exc);
+          throw e;
+        }
+      return stat;
+    }
+
+    void IPort.Close()
+    {
+      status = Close();
+      CheckStatus(true);
+    }
+
+    /// <summary>
+    /// Discards the information in the input buffer, and aborts any read operation in progress.
+    /// </summary>
+    public void DiscardInBuffer()
+    {
+      status = Purge(1);
+      CheckStatus(true);
+    }
+
+    /// <summary>
+    /// Discards the information in the output buffer, and aborts any write operation in progress.
+    /// </summary>
+    public void DiscardOutBuffer()
+    {
+      status = Purge(2);
+      CheckStatus(true);
+    }
+
+    /// <summary>
+    /// Gets the descriptions of the attached Ftdi devices.
+    /// </summary>
+    /// <returns>The array of the descriptions; if no devices are found, <c>null</c> is returned.</returns>
+    public static string[] GetDescriptions()
+    {
+      uint numberDevices = 0;
+      string[] descriptions = null;
+      // Determine the number of FTDI-USB devices attached
+      FTDI ftdiDeviceCount = new FTDI();
+      ftdiDeviceCount.GetNumberOfDevices(ref numberDevices);
+      // If any, store their descriptions in an array
+      if (numberDevices > 0)
+      {
+        descriptions = new string[numberDevices];
+        FT_DEVICE_INFO_NODE[] deviceInfos = new FT_DEVICE_INFO_NODE[numberDevices];
+        ftdiDeviceCount.GetDeviceList(deviceInfos);
+        for (int i = 0; i < numberDevices; i++)
+        {
+          descriptions[i] = deviceInfos[i].Description;
+        }
+      }
+      return descriptions;
+    }
+
+    /// <summary>
+    /// Gets the serial numbers of the attached Ftdi devices.
+    /// </summary>
+    /// <returns>The array of the serial numbers; if no devices are found, <c>null</c> is returned.</returns>
+    public static string[] GetSerialNumbers()
+    {
+      uint numberDevices = 0;
+      string[] serials = null;
+      // Determine the number of FTDI-USB devices attached
+      FTDI ftdiDeviceCount = new FTDI();
+      ftdiDeviceCount.GetNumberOfDevices(ref numberDevices);
+      // If any, store their serial numbers in an array
+      if (numberDevices > 0)
+      {
+        serials = new string[numberDevices];
+        FT_DEVICE_INFO_NODE[] deviceInfos = new FT_DEVICE_INFO_NODE[numberDevices];
+        ftdiDeviceCount.GetDeviceList(deviceInfos);
+        for (int i = 0; i < numberDevices; i++)
+        {
+          serials[i] = deviceInfos[i].SerialNumber;
+        }
+      }
+      return serials;
+    }
+
+    public void Initialise()
+    {
+      this.BaudRate = baudRate;
+      this.Handshake = handshake;
+      this.ReadTimeout = readTimeout;
+      this.WriteTimeout = writeTimeout;
+      this.SetTransmission();
+    }
+
+    public void Open()
+    {
+      if (!String.IsNullOrEmpty(this.serialNumber))
+        status = this.OpenBySerialNumber(this.serialNumber); 
+      else
+        status = this.OpenByIndex(0);
+      CheckStatus(true);
+    }
+
+    /// <summary>
+    /// Reads the specified number of bytes from the device. To function properly
+    /// the timeout setting <c>Timeouts.ReadTimeout</c> has to be adjusted.
+    /// </summary>
+    /// <param name="count">The number of bytes to read.</param>
+    public byte[] Read(int count)
+    {
+      byte[] received = new byte[count];
+      uint numberBytes = 0;
+      status = Read(received, (uint)count, ref numberBytes);
+      CheckStatus(true);
+      if (numberBytes < count)
+        throw new IOException("Could not read the specified number of bytes.");
+
+      return received;
+    }
+
+    /// <summary>
+    /// Reads all available bytes from the device.
+    /// </summary>
+    /// <returns>The array of received bytes.</returns>
+    public byte[] Read()
+    {
+      byte[] received;
+      uint numberAvailable = 0, numberBytes = 0;
+      status = GetRxBytesAvailable(ref numberAvailable);
+      CheckStatus(true);
+      if (numberAvailable > 0)
+      {
+        received = new byte[numberAvailable];
+        status = Read(received, numberAvailable, ref numberBytes);
+        return received;
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// Sets the transmission parameters of the device.
+    /// </summary>
+    /// <param name="dataBits">The number of data bits.</param>
+    /// <param name="stopBits">The number of stop bits.</param>
+    /// <param name="parity">The parity.</param>
+    public void SetTransmission(int dataBits, StopBits stopBits, Parity parity)
+    {
+      byte data = (dataBits == 7 ? (byte)7 : (byte)8); // 8 is the default value for the interface
+      byte stop = (stopBits == StopBits.One ? (byte)0 : (byte)2); // 0 and 2, respectively
+      byte pari;
+      this.dataBits = dataBits;
+      this.stopBits = stopBits;
+      this.parity = parity;
+      switch (parity)
+      {
+      case Parity.Even: pari = 0x2; break;
+      case Parity.Mark: pari = 0x3; break;
+      case Parity.None: pari = 0x0; break;
+      case Parity.Odd: pari = 0x1; break;
+      case Parity.Space: pari = 0x4; break;
+      default: pari = 0x0; break;
+      }
+      status = SetDataCharacteristics(data, stop, pari);
+      CheckStatus(true);
+    }
+
+    /// <summary>
+    /// Sets the transmission parameters of the device, using the properties values.
+    /// </summary>
+    public void SetTransmission()
+    {
+      SetTransmission(dataBits, stopBits, parity);
+    }
+
+    /// <summary>
+    /// Writes a specified number of bytes to the device.
+    /// </summary>
+    /// <param name="buffer">An array of bytes containing the information to be sent.</param>
+    public void Write(byte[] buffer)
+    {
+      uint numberBytes = 0;
+      status = Write(buffer, buffer.Length, ref numberBytes);
+      CheckStatus(true);
+    }
+
+    bool IPort.IsOpen { get { return IsOpen; } }
+  }
+}

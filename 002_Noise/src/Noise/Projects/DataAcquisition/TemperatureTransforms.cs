@@ -1,0 +1,4 @@
+namespace Noise.DataAcquisition
+{
+  public delegate double SensorConverter(double voltage);
+}

@@ -1,0 +1,8 @@
+namespace Noise.Controls
+{
+    public enum SensorEditorMode
+    {
+        Calibrate,
+        Edit,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Noise.Controls
+{
+    public enum SymbolType
+    {
+        None,
+        Circle,
+        Cross,
+        Diamond,
+        DownTriangle,
+        Square,
+        UpTriangle,
+    }
+}

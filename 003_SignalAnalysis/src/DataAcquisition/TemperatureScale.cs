@@ -1,0 +1,11 @@
+namespace Noise.DataAcquisition
+{
+    /// <summary>
+    /// Specifies the temperature scale.
+    /// </summary>
+    public enum TemperatureScale
+    {
+        Celsius,
+        Kelvin,
+    }
+}

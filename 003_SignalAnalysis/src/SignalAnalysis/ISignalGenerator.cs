@@ -1,0 +1,13 @@
+namespace RennoVex.SignalAnalysis
+{
+    public delegate double TimeDependentFunction(double time);
+
+    public interface ISignalGenerator
+    {
+        IScale TimeScale
+        {
+            get;
+        }
+        Signal Generate();
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace RennoVex.SignalAnalysis
+{
+    public enum WidthUnit { Absolute, Index}
+}
