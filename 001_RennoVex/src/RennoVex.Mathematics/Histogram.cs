@@ -132,7 +132,7 @@ namespace RennoVex.Mathematics
 				return;
 			while (valueToInclude < min)
 			{
-				bins.Insert(0, new Bin(min - binWidth));
+				bins.Insert(0, new Bin(min - binWidth, binWidth));
 				min -= binWidth;
 			}
 		}

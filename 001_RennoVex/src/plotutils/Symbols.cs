@@ -76,6 +76,18 @@ namespace RennoVex.Controls
 
         #region Public Methods
 
+        /// <summary>
+        /// Returns a copy of the symbol with its own border pen and fill brush.
+        /// </summary>
+        public Symbol Clone()
+        {
+            Symbol copy = new Symbol(this.type);
+            copy.size = this.size;
+            copy.border = this.border.Clone() as Pen;
+            copy.fill = this.fill == null ? null : this.fill.Clone() as Brush;
+            return copy;
+        }
+
         internal void Draw(Graphics graphics, PointF centre)
         {
             if (this.type == SymbolType.None)

@@ -1,6 +1,6 @@
 using System;
 
-namespace RennoVex.Core.GnuPlot
+namespace RennoVex.GnuPlot
 {
     /// <summary>
     /// Specifies the posible borders of a plot.

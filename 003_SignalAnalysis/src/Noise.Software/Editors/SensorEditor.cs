@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Noise.DataAcquisition;
+using Edaq530Tools;
+using RennoVex.Controls;
 namespace Noise.Controls {
   /// <summary>Sensor editing form.</summary>
   public class SensorEditor:Form {

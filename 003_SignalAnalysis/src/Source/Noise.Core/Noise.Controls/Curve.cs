@@ -1,21 +1,24 @@
 using System.Drawing;
+using RennoVex.Drawing;
 
-namespace Noise.Controls
+namespace RennoVex.Controls
 {
 	public class Curve
 	{
-		protected DataPointList points;
+		protected SlimDataPointList points;
 		protected string label;
 		protected Pen line = new Pen(Color.DarkSeaGreen, 2.0f);
 		protected Symbol symbol;
 		protected bool visible = true;
+		protected bool includeInAutoscaling = true;
+		protected ErrorBar errorBar;
 
 		public Curve(int capacity)
 		{
-			points = new DataPointList(capacity);
+			points = new SlimDataPointList(capacity);
 		}
 
-		public Curve() : this(DataPointList.DefaultCapacity)
+		public Curve() : this(SlimDataPointList.DefaultCapacity)
 		{}
 
 		public bool HasLine
@@ -26,9 +29,28 @@ namespace Noise.Controls
 		public Pen Line
 		{
 			get { return line; }
+			set { line = value; }
 		}
 
-		public DataPointList Points
+		/// <summary>
+		/// Gets or sets whether the curve's points count when the graph scales itself.
+		/// </summary>
+		public bool IncludeInAutoscaling
+		{
+			get { return includeInAutoscaling; }
+			set { includeInAutoscaling = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets the error bar drawn at each point; null draws none.
+		/// </summary>
+		public ErrorBar ErrorBar
+		{
+			get { return errorBar; }
+			set { errorBar = value; }
+		}
+
+		public SlimDataPointList Points
 		{
 			get { return points; }
 		}

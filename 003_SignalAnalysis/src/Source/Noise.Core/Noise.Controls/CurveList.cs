@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Noise.Controls
+namespace RennoVex.Controls
 {
 	public class CurveList : List<Curve>
 	{
@@ -19,25 +19,28 @@ namespace Noise.Controls
 				return false;
 			}
 
-			this[0].Points.UpdateBounds(out xMinimum, out xMaximum, out yMinimum, out yMaximum);
+			xMinimum = xMaximum = yMinimum = yMaximum = double.NaN;
+			bool found = false;
 
 			double tMin, tMax, tMinY, tMaxY;
-			for (int curveNum = 1; curveNum < this.Count; curveNum++)
+			for (int curveNum = 0; curveNum < this.Count; curveNum++)
 			{
-				if (this[curveNum].Points.UpdateBounds(out tMin, out tMax, out tMinY, out tMaxY))
+				// curves left out of autoscaling and empty curves give no bounds
+				if (this[curveNum].IncludeInAutoscaling && this[curveNum].Points.UpdateBounds(out tMin, out tMax, out tMinY, out tMaxY))
 				{
-					if (tMin < xMinimum)
+					if (!found || tMin < xMinimum)
 						xMinimum = tMin;
-					if (tMax > xMaximum)
+					if (!found || tMax > xMaximum)
 						xMaximum = tMax;
-					if (tMinY < yMinimum)
+					if (!found || tMinY < yMinimum)
 						yMinimum = tMinY;
-					if (tMaxY > yMaximum)
+					if (!found || tMaxY > yMaximum)
 						yMaximum = tMaxY;
+					found = true;
 				}
 			}
 
-			return true;
+			return found;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 
 namespace RennoVex.Controls
 {
@@ -16,6 +17,12 @@ namespace RennoVex.Controls
         protected bool gridVisible = true;
 
         protected bool autoscaled = true;
+
+        protected Font scaleFont = new Font("Trebuchet MS", 12);
+
+        protected Brush scaleBrush = new SolidBrush(Color.Black);
+
+        protected string numberFormat = "g";
 
         public Axis(double minimum, double maximum, AxisType type)
         {
@@ -80,6 +87,62 @@ namespace RennoVex.Controls
             }
         }
 
+        public AxisType Type
+        {
+            get
+            {
+                return type;
+            }
+        }
+
+        /// <summary>
+        /// The font of the scale's numbers.
+        /// </summary>
+        public Font ScaleFont
+        {
+            get
+            {
+                return scaleFont;
+            }
+
+            set
+            {
+                scaleFont = value;
+            }
+        }
+
+        /// <summary>
+        /// The brush the scale's numbers are drawn with.
+        /// </summary>
+        public Brush ScaleBrush
+        {
+            get
+            {
+                return scaleBrush;
+            }
+
+            set
+            {
+                scaleBrush = value;
+            }
+        }
+
+        /// <summary>
+        /// The .NET numeric format string of the scale's numbers, e.g. "g" or "F2".
+        /// </summary>
+        public string NumberFormat
+        {
+            get
+            {
+                return numberFormat;
+            }
+
+            set
+            {
+                numberFormat = value;
+            }
+        }
+
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public Title Title
         {
@@ -87,6 +150,33 @@ namespace RennoVex.Controls
             {
                 return title;
             }
+        }
+
+        /// <summary>
+        /// Returns a copy of the axis, its title included.
+        /// </summary>
+        public object Clone()
+        {
+            Axis copy = new Axis(type);
+            copy.Clone(this);
+            return copy;
+        }
+
+        /// <summary>
+        /// Copies the settings of another axis of the same type into this one.
+        /// </summary>
+        public void Clone(Axis axis)
+        {
+            minimum = axis.minimum;
+            maximum = axis.maximum;
+            gridVisible = axis.gridVisible;
+            autoscaled = axis.autoscaled;
+            scaleFont = axis.scaleFont;
+            scaleBrush = axis.scaleBrush;
+            numberFormat = axis.numberFormat;
+            title.Text = axis.title.Text;
+            title.Font = axis.title.Font;
+            title.Brush = axis.title.Brush;
         }
 
         internal void Scroll(int steps, int gridCount)
