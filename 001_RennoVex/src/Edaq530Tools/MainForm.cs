@@ -41,7 +41,7 @@ namespace Edaq530Tools
         protected Button connectButton = new Button();
         protected Button startButton = new Button();
         protected Button stopButton = new Button();
-        protected Label infoLabel = new Label();
+        protected Label infoLabel = new Label { Name = "infoLabel" };
 
         #endregion
 
