@@ -125,6 +125,7 @@ namespace Edaq530Tools
             data = new Curve(historyLength);
             data.Label = "Data";
             data.Line.Width = lineWidth;
+            data.Line.Color = defaultLineColour;
 
             // Add it to the graph
             Curves.Add(data);
@@ -225,6 +226,7 @@ namespace Edaq530Tools
             set
             {
                 this.defaultLineColour = value;
+                data.Line.Color = value;
             }
         }
 
@@ -237,6 +239,7 @@ namespace Edaq530Tools
             set
             {
                 this.lineWidth = value;
+                data.Line.Width = value;
             }
         }
 

@@ -137,13 +137,14 @@ namespace Noise.DataAcquisition
                 {
                     upX[i] = current.Start.X;
                     upY[i] = current.Start.Y;
-                    downX[i] = current.End.X;
-                    downY[i] = current.End.Y;
+                    // a cycle whose fall never came (the detector changed) has no down crossing
+                    downX[i] = current.End == null ? double.NaN : current.End.X;
+                    downY[i] = current.End == null ? double.NaN : current.End.Y;
                 }
                 else
                 {
-                    upX[i] = current.End.X;
-                    upY[i] = current.End.Y;
+                    upX[i] = current.End == null ? double.NaN : current.End.X;
+                    upY[i] = current.End == null ? double.NaN : current.End.Y;
                     downX[i] = current.Start.X;
                     downY[i] = current.Start.Y;
                 }

@@ -70,7 +70,7 @@ namespace Noise.Controls {
       UpdateGraph();
 
       if(mode==SensorEditorMode.Calibrate) {
-        SetClientSizeCore((Int32)columnStyles[1].Width+lastGraphWidth,ClientSize.Height);
+        SetClientSizeCore((Int32)columnStyles[1].Width+Math.Max(lastGraphWidth,graph.Width),ClientSize.Height);
         columnStyles[0].SizeType=SizeType.Percent;
         columnStyles[0].Width=100.0f;
         FormBorderStyle=FormBorderStyle.Sizable;
@@ -216,6 +216,7 @@ namespace Noise.Controls {
 
       if(mode==SensorEditorMode.Calibrate) {
         dataGridView1.SelectionMode=DataGridViewSelectionMode.CellSelect;
+        dataGridView1.AllowUserToAddRows=false;
         dataGridView1.Columns.Add("VoltageColumn","Voltage [V]");
         dataGridView1.Columns[0].ReadOnly=true;
         dataGridView1.Columns[0].Width=width;
@@ -547,7 +548,6 @@ namespace Noise.Controls {
       this.CancelButton = this.cancelButton;
       this.ClientSize = new System.Drawing.Size(626, 629);
       this.Controls.Add(this.tableLayoutPanel1);
-      this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
       this.Name = "SensorEditor";
       this.Text = "Edit or calibrate sensor";
       this.tableLayoutPanel1.ResumeLayout(false);
