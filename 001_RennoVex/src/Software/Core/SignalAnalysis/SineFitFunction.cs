@@ -34,7 +34,30 @@ namespace RennoVex.SignalAnalysis
             }
         }
 
-        public double[][] GetJacobian(double[] x, double[] y) { throw new NotSupportedException("The Jacobian is not available for this fit function."); }
+        /// <summary>
+        /// Gets the partial derivatives of the sum of sines at each x (rows) with respect to each amplitude, frequency and phase (columns).
+        /// </summary>
+        public double[][] GetJacobian(double[] x, double[] y)
+        {
+            double a, f, p, w;
+            var jacobian = new double[x.Length][];
+            for (int j = 0; j < x.Length; j++)
+            {
+                jacobian[j] = new double[parameters.Length];
+                for (int i = 0; i < parameters.Length / 3; i++)
+                {
+                    var index = 3 * i;
+                    a = parameters[index];
+                    f = parameters[index + 1];
+                    p = parameters[index + 2];
+                    w = 2.0*Math.PI*f*x[j]+p;
+                    jacobian[j][index] = Math.Sin(w);
+                    jacobian[j][index + 1] = 2.0*Math.PI*x[j]*a*Math.Cos(w);
+                    jacobian[j][index + 2] = a*Math.Cos(w);
+                }
+            }
+            return jacobian;
+        }
         
         public double[] GetResiduals(double[] x, double[] y)
         {
