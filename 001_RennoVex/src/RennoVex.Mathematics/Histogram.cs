@@ -190,7 +190,7 @@ namespace RennoVex.Mathematics
 			if (double.IsNaN(d))
 				return -4;
 
-			return (int)Math.Floor((d - min) / binWidth);
+			return Math.Min((int)Math.Floor((d - min) / binWidth), bins.Count - 1);
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace RennoVex.Mathematics.Arithmetics
 		public double StandardDeviation {
 			get {
 				if (count >= 2) {
-					return Math.Sqrt((squaredSum - count*Mean.AbsoluteValueSquared)/(count-1));
+					return Math.Sqrt((squaredSum - sum.AbsoluteValueSquared/count)/(count-1));
 				}
 				else {
 					return double.NaN;

@@ -164,7 +164,7 @@ namespace RennoVex.Mathematics.Arithmetics
 		}
 		
 		public double AbsoluteValueSquared(int a) {
-			return a*a;
+			return (double)a*a;
 		}
 		
 		public int Add(int a, int b) {
@@ -209,7 +209,7 @@ namespace RennoVex.Mathematics.Arithmetics
 		}
 		
 		public double AbsoluteValueSquared(long a) {
-			return a*a;
+			return (double)a*a;
 		}
 		
 		public long Add(long a, long b) {

@@ -24,7 +24,7 @@ namespace RennoVex.Medical
             double sum = 0;
             for (int index = 0; index < intervals.Count; index++)
             {
-                if (intervals[index] > thr) sum++;
+                if (System.Math.Abs(intervals[index]) > thr) sum++;
             }
             value = sum / intervals.Count * 100;
             return value;

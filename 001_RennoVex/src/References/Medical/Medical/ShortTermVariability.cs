@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RennoVex.Mathematics;
 
 namespace RennoVex.Medical
@@ -28,7 +29,7 @@ namespace RennoVex.Medical
 
         public override double Evaluate(IList<double> intervals)
         {
-            value = intervals.GetSum() / (Math.Sqrt(2) * (intervals.Count + 1));
+            value = intervals.Sum(d => Math.Abs(d)) / (Math.Sqrt(2) * (intervals.Count + 1));
             return value;
         }
 

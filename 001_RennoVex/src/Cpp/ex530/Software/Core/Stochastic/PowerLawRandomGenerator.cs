@@ -124,7 +124,7 @@ namespace RennoVex.Stochastic
                 maximum,
                 expectedValue
             };
-            return NumericEquationSolver.SolveBySecant(GetExpectedValueDifference, args, 1, 0.001, maximum + 1.0);
+            return NumericEquationSolver.SolveBySecant(GetExpectedValueDifference, args, 1, 0.001, expectedValue);
         }
 
         /// <summary>
