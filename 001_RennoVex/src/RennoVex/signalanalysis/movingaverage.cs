@@ -69,12 +69,12 @@ namespace RennoVex.SignalAnalysis
 			}
 			else if (original is UnevenSignal)
 			{
-				transformed = new UnevenSignal(original.Count);
+				transformed = new UnevenSignal(original.X, original.Y);
 				dx = original.X[1] - original.X[0];
 			}
 
 			int localWidth = widthUnit == WidthUnit.Absolute ? (int) Math.Round(width / dx, MidpointRounding.AwayFromZero) : (int) width;
-			for (int i = 0; i < transformed.Count; i++)
+			for (int i = 0; i < original.Count; i++)
 			{
 				transformed[i] = GetLocalAverage(original, i, localWidth);
 			}

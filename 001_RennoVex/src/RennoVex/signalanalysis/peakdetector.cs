@@ -93,6 +93,7 @@ namespace RennoVex.SignalAnalysis
 					peakCount++;
 					lastPeakPosition = i;
 				}
+				oldLevel = dArray[i];
 
 				if (i % pieceLength == pieceLength - 1) // start analysing the next piece
 				{

@@ -47,13 +47,17 @@ namespace RennoVex.SignalAnalysis
 			double sum;
 			double pi2 = 2.0 * Math.PI;
 			ScaledSignal signal = new ScaledSignal(timeScale);
+			double[] phases = new double[frequencyScale.Count];
+
+			for (int f = 0; f < frequencyScale.Count; f++)
+				phases[f] = pi2 * random.NextDouble();
 
 			for (int t = 0; t < timeScale.Count; t++)
 			{
 				sum = 0;
 				for (int f = 0; f < frequencyScale.Count; f++)
 				{
-					sum += Math.Sin(pi2 * frequencyScale[f] * timeScale[t] + pi2 * random.NextDouble());
+					sum += Math.Sin(pi2 * frequencyScale[f] * timeScale[t] + phases[f]);
 				}
 				signal[t] = sum;
 			}

@@ -38,7 +38,7 @@ namespace RennoVex.SignalAnalysis
 
 		public bool IsReadOnly
 		{
-			get { return ((ICollection<double>) this).IsReadOnly; }
+			get { return ((System.Collections.IList) this).IsReadOnly; }
 		}
 
 		/// <summary>
@@ -121,7 +121,7 @@ namespace RennoVex.SignalAnalysis
 
 		public new void Clear()
 		{
-			xScale = null;
+			xScale.Count = 0;
 			base.Clear();
 		}
 

@@ -216,6 +216,7 @@ namespace RennoVex
         if (length<0)
           length = 0;
         T[] result=new T[length];
+        length = Math.Min(this.count-startIndex,length); // only the items from startIndex on exist
         if (count<capacity) //empty buffer space, no need to do reordering.
         {
           Array.Copy(this.items,startIndex,result,0,Math.Min(this.count,length));
