@@ -49,7 +49,8 @@ namespace Noise.DataAcquisition
         public byte[] Read(int count)
         {
             byte[] data=new byte[count];
-            Read(data,0,count);
+            for(int read=0;read<count;)
+              read+=Read(data,read,count-read);
             return data;
         }
 
