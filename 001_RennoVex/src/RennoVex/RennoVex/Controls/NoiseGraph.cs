@@ -36,14 +36,12 @@ namespace RennoVex.Controls {
   public class NoiseGraph : Control {
     #region Fields
 
-    protected Font scaleFont = new Font("Trebuchet MS", 12);
     protected Pen zoomPen;
     protected Brush zoomBrush;
     protected Color zoomColour;
     protected Pen axisPen = new Pen(Color.Black, 1);
     protected Pen tickPen = new Pen(Color.Black, 1);
     protected Pen gridPen = new Pen(Color.Gray, 1);
-    protected Brush scaleBrush = new SolidBrush(Color.Black);
 
     protected Rectangle drawRectangle;
     protected Rectangle axisFrameRectangle;
@@ -185,10 +183,10 @@ namespace RennoVex.Controls {
 
     public Font ScaleFont {
       get {
-        return scaleFont;
+        return axisX.ScaleFont;
       }
       set {
-        scaleFont = value;
+        axisX.ScaleFont = axisY.ScaleFont = value;
       }
     }
 
@@ -221,10 +219,10 @@ namespace RennoVex.Controls {
 
     public Brush ScaleBrush {
       get {
-        return scaleBrush;
+        return axisX.ScaleBrush;
       }
       set {
-        scaleBrush = value;
+        axisX.ScaleBrush = axisY.ScaleBrush = value;
       }
     }
 
@@ -348,14 +346,14 @@ namespace RennoVex.Controls {
         writer.WriteLine("set grid ytics linetype 0 linewidth 1");
         writer.WriteSeparatorLine(separatorLength);
 
-        writer.AxisX.Format = GnuPlot.Axis.ToGnuPlotFormat("g");
+        writer.AxisX.Format = GnuPlot.Axis.ToGnuPlotFormat(axisX.NumberFormat);
         var xInterval = new Interval(axisX.Autoscaled ? Double.NegativeInfinity : axisX.Minimum, axisX.Autoscaled ? Double.PositiveInfinity : axisX.Maximum);
         writer.AxisX.Range = xInterval;
         writer.AxisX.Label = axisX.Title.Text;
         writer.WriteAxisX();
         writer.WriteSeparatorLine(separatorLength);
 
-        writer.AxisY.Format = GnuPlot.Axis.ToGnuPlotFormat("g");
+        writer.AxisY.Format = GnuPlot.Axis.ToGnuPlotFormat(axisY.NumberFormat);
         var yInterval = new Interval(axisY.Autoscaled ? Double.NegativeInfinity : axisY.Minimum, axisY.Autoscaled ? Double.PositiveInfinity : axisY.Maximum);
         writer.AxisY.Range = yInterval;
         writer.AxisY.Label = axisY.Title.Text;
@@ -390,10 +388,10 @@ namespace RennoVex.Controls {
       if (Contains(ClientRectangle, clientPoint)) {
         cursorCoordinates = GetDataPoint(clientPoint);
         string label = String.Format("({0:F2}; {1:F2})", cursorCoordinates.X, cursorCoordinates.Y);
-        labelSize = graphics.MeasureString(label, scaleFont);
+        labelSize = graphics.MeasureString(label, axisX.ScaleFont);
         labelRectangle = new RectangleF(clientPoint.X, clientPoint.Y - labelSize.Height, labelSize.Width, labelSize.Height);
         graphics.DrawEllipse(axisPen, clientPoint.X, clientPoint.Y, 3, 3);
-        graphics.DrawString(label, scaleFont, scaleBrush, labelRectangle);
+        graphics.DrawString(label, axisX.ScaleFont, axisX.ScaleBrush, labelRectangle);
       }
     }
 
@@ -440,7 +438,7 @@ namespace RennoVex.Controls {
 
       scaledMargin = TickLabelSize(graphics, AxisType.Y, 3, ref yMin, ref yMax, out yminmin, out ymaxmax, out ysubstep);
       scaledWidth = TickLabelSize(graphics, AxisType.X, 3, ref xMin, ref xMax, out xminmin, out xmaxmax, out xsubstep) + 6;
-      size = graphics.MeasureString("ABC", scaleFont);
+      size = graphics.MeasureString("ABC", axisX.ScaleFont);
 
       titleSize = axisX.Title.IsEmpty ? 0 : (int)(axisX.Title.Measure(graphics).Height * 1.2);
       subTextScaleWidth = axisY.Title.IsEmpty ? 0 : (int)(axisY.Title.Measure(graphics).Height * 1.2);
@@ -460,8 +458,8 @@ namespace RennoVex.Controls {
         axisFrameRectangle.Width - (drawRectangle.Width / 20),
         axisFrameRectangle.Height - (drawRectangle.Height / 20));
 
-      label = string.Format("{0:g}", xmaxmax);
-      size = graphics.MeasureString(label, scaleFont);
+      label = xmaxmax.ToString(axisX.NumberFormat);
+      size = graphics.MeasureString(label, axisX.ScaleFont);
       digitWidth = drawRectangle.Right -
                    (int)Math.Floor(0.5 +
                                    ((curveRectangle.Right - curveRectangle.Left) / (xMax - xMin)) * (xmaxmax - xMin)) -
@@ -517,7 +515,7 @@ namespace RennoVex.Controls {
         axisFrameRectangle.Bottom - drawRectangle.Top);
 
       subGridLineCount = Math.Max((drawRectangle.Right - drawRectangle.Left) / 100, 3);
-      size = graphics.MeasureString("8", scaleFont);
+      size = graphics.MeasureString("8", axisX.ScaleFont);
       #endregion
 
       #region Drawing X Axis
@@ -547,14 +545,14 @@ namespace RennoVex.Controls {
           xSubGridLinePixel,
           axisFrameRectangle.Bottom - 1 - subGridLineCount);
 
-        label = String.Format("{0:g}", Math.Abs(subMinimum) < xsubstep / 4 ? 0 : subMinimum);
-        size = graphics.MeasureString(label, scaleFont);
+        label = (Math.Abs(subMinimum) < xsubstep / 4 ? 0 : subMinimum).ToString(axisX.NumberFormat);
+        size = graphics.MeasureString(label, axisX.ScaleFont);
         labelRectangle = new RectangleF(
           xSubGridLinePixel - (size.Width / 2.0F),
           axisFrameRectangle.Bottom + scalePadding,
           size.Width,
           size.Height);
-        graphics.DrawString(label, scaleFont, scaleBrush, labelRectangle);
+        graphics.DrawString(label, axisX.ScaleFont, axisX.ScaleBrush, labelRectangle);
       } while ((subMinimum += xsubstep) < (xmaxmax + (xsubstep / 3.0)));
       #endregion
 
@@ -586,14 +584,14 @@ namespace RennoVex.Controls {
           axisFrameRectangle.Right - 1 - subGridLineCount,
           ySubGridLinePixel);
 
-        label = String.Format("{0:g}", Math.Abs(subMinimum) < ysubstep / 4 ? 0 : subMinimum);
-        size = graphics.MeasureString(label, scaleFont);
+        label = (Math.Abs(subMinimum) < ysubstep / 4 ? 0 : subMinimum).ToString(axisY.NumberFormat);
+        size = graphics.MeasureString(label, axisY.ScaleFont);
         labelRectangle = new RectangleF(
           axisFrameRectangle.Left - scalePadding - size.Width,
           ySubGridLinePixel - (size.Height / 2.0F),
           size.Width,
           size.Height);
-        graphics.DrawString(label, scaleFont, scaleBrush, labelRectangle);
+        graphics.DrawString(label, axisY.ScaleFont, axisY.ScaleBrush, labelRectangle);
       } while ((subMinimum += ysubstep) < (ymaxmax + (ysubstep / 3.0)));
       #endregion
 
@@ -966,9 +964,10 @@ namespace RennoVex.Controls {
       }
 
       size = 0;
+      Axis scale = axis == AxisType.Y ? axisY : axisX;
       for (interleaving = tickMinimum; interleaving < (tickMaximum + (tickStep / 2)); interleaving += tickStep) {
-        label = String.Format("{0:g}", Math.Abs(interleaving) < tickStep / 4 ? 0 : interleaving);
-        SizeF measure = graphics.MeasureString(label, scaleFont);
+        label = (Math.Abs(interleaving) < tickStep / 4 ? 0 : interleaving).ToString(scale.NumberFormat);
+        SizeF measure = graphics.MeasureString(label, scale.ScaleFont);
         size = Math.Max(size, (int)(axis == AxisType.Y ? measure.Width : measure.Height));
       }
       return 4 + size;
