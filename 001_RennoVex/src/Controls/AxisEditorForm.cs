@@ -86,7 +86,6 @@ namespace RennoVex.Controls
 			this.ClientSize = new System.Drawing.Size(187, 345);
 			this.Controls.Add(this.axisEditorControl);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "AxisEditorForm";
 			this.Text = "Axis Editor";
 			this.ResumeLayout(false);

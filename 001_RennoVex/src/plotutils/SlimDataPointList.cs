@@ -132,8 +132,7 @@ namespace RennoVex.Controls
                     }
                     else if (this.assumeXMonotonicity)
                     {
-                        if (i < this.count - 1)
-                            result.Add(new Point<double>(this.x[i + 1], this.y[i + 1]));
+                        result.Add(new Point<double>(this.x[i], this.y[i]));
                         return result;
                     }
                 }

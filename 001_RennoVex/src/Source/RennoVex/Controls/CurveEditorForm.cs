@@ -198,7 +198,6 @@ namespace RennoVex.Controls
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.curveControl);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "CurveEditor";
 			this.Text = "Curve editor";
 			this.ResumeLayout(false);
