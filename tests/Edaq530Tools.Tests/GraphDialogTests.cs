@@ -1,0 +1,62 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using RennoVex.Controls;
+using Xunit;
+
+namespace Edaq530Tools.Tests
+{
+    public class GraphDialogTests
+    {
+        static byte[] Picture(Control graph)
+        {
+            using (var bitmap = GraphTests.Draw(graph))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        [Fact] // L1: number format "F3" typed into the axis editor changes the graph's y scale (0 -> 0.000); "Discard changes" brings "g" and the picture back
+        public void AxisEditorEditShowsOnGraphAndDiscardRestores()
+        {
+            var graph = GraphTests.NewGraph();
+            var before = Picture(graph);
+            using (var form = new AxisEditorForm { ParentGraph = graph, Axis = graph.AxisY })
+            {
+                form.Show();
+                Find<TextBox>(form, "numberFormatTextBox").Text = "F3";
+                form.ValidateChildren();
+                Assert.Equal("F3", graph.AxisY.NumberFormat);
+                Assert.NotEqual(before, Picture(graph));
+
+                Find<Button>(form, "discardChangesButton").PerformClick();
+                Assert.Equal("g", graph.AxisY.NumberFormat);
+                Assert.Equal(before, Picture(graph));
+            }
+        }
+
+        [Fact] // L2: line width 6 set in the curve editor thickens the graph's curve; "Discard changes" brings width 2 and the picture back
+        public void CurveEditorEditShowsOnGraphAndDiscardRestores()
+        {
+            var graph = GraphTests.NewGraph();
+            var before = Picture(graph);
+            using (var form = new CurveEditorForm { ParentGraph = graph, CurveList = graph.Curves })
+            {
+                form.Show();
+                Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
+                Assert.Equal(6, graph.Curves[0].Line.Width);
+                Assert.NotEqual(before, Picture(graph));
+
+                Find<Button>(form, "discardChangesButton").PerformClick();
+                Assert.Equal(2, graph.Curves[0].Line.Width);
+                Assert.Equal(before, Picture(graph));
+            }
+        }
+    }
+}
