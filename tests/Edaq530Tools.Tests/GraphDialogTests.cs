@@ -41,10 +41,15 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // L2: line width 6 set in the curve editor thickens the graph's curve; "Discard changes" brings width 2 and the picture back
+        [Fact] // L2: line width 6 set in the curve editor thickens the graph's curve; "Discard changes" brings width 2 and the picture back;
+               // an edit to the second curve picked, "Line", leaves the first curve as it was
         public void CurveEditorEditShowsOnGraphAndDiscardRestores()
         {
             var graph = GraphTests.NewGraph();
+            var line = new Curve { Label = "Line" };
+            line.Points.Add(0, 10);
+            line.Points.Add(10, 0);
+            graph.Curves.Add(line);
             var before = Picture(graph);
             using (var form = new CurveEditorForm { ParentGraph = graph, CurveList = graph.Curves })
             {
@@ -55,6 +60,19 @@ namespace Edaq530Tools.Tests
 
                 Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal(2, graph.Curves[0].Line.Width);
+                Assert.Equal(before, Picture(graph));
+
+                Find<ComboBox>(form, "curveSelectorComboBox").SelectedIndex = 1;
+                var label = Find<TextBox>(form, "labelTextBox");
+                label.Focus();
+                label.Text = "Ramp";
+                Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
+                Find<CheckBox>(form, "visibleCheckBox").Checked = false;
+                form.ValidateChildren();
+                Assert.Equal("Ramp 6 False", line.Label + " " + line.Line.Width + " " + line.Visible);
+                Assert.Equal("Data 2 True", graph.Curves[0].Label + " " + graph.Curves[0].Line.Width + " " + graph.Curves[0].Visible);
+
+                Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal(before, Picture(graph));
             }
         }

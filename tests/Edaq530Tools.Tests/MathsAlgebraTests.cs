@@ -70,6 +70,31 @@ namespace Edaq530Tools.Tests
                 Assert.Equal(expected[ii], function.Parameters[ii], 1e-3);
         }
 
+        // The L9 fitter with its worker's end in view.
+        class WatchedFitter : GaussNewtonFitter
+        {
+            public bool? Cancelled;
+            public WatchedFitter(IFitFunction function, double[] x, double[] y) : base(function, x, y) =>
+                worker.RunWorkerCompleted += (sender, e) => Cancelled = e.Cancelled;
+        }
+
+        // L9. Noisy samples never bring the residual sum below the error limit, so StopIteration is the only way to end the fit.
+        [Fact]
+        public void GaussNewtonStopsWhenAskedAndReportsCancellation()
+        {
+            var random = new Random(1);
+            var t = Enumerable.Range(0, 200).Select(ii => ii * 0.01).ToArray();
+            var y = new SineFitFunction(new[] { new Sine(1, 2, 0.3), new Sine(3, 0.5, 1) }).GetValues(t).Select(v => v + random.NextDouble() - 0.5).ToArray();
+            var fitter = new WatchedFitter(new SineFitFunction(new[] { new Sine(1.1, 1.8, 0.2), new Sine(2.9, 0.6, 0.8) }), t, y);
+            fitter.StartIteration();
+            Thread.Sleep(200);
+            fitter.StopIteration();
+            var watch = Stopwatch.StartNew();
+            while (fitter.Cancelled == null && watch.ElapsedMilliseconds < 5000)
+                Thread.Sleep(20);
+            Assert.True(fitter.Cancelled);
+        }
+
         // L10. x^2 - 2 = 0 from 1 and 2: sqrt 2.
         [Fact]
         public void SecantSolvesAnEquationForTheChosenParameter()

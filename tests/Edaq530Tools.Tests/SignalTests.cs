@@ -22,10 +22,18 @@ namespace Edaq530Tools.Tests
             var log = new ScaleByBounds(3, 1, 100, true) { Name = "f", Unit = "Hz" };
             Assert.Equal(new[] { 0, 0.25, 0.5, 0.75, 1 }, new ScaleByBounds(5, 0, 1).Values);
             Assert.Equal(new[] { 1.0, 10, 100 }, log.Values.Select(v => Math.Round(v, 9)));
-            Assert.Equal(new[] { 2, 2.5, 3 }, ThroughXml(new ScaleByIncrement(3, 0.5, 2), new ScaleByIncrement()).Values);
-            var copy = ThroughXml(log, new ScaleByBounds());
+            var used = new ScaleByIncrement(2, 1);
+            Assert.Equal(new[] { 0.0, 1 }, used.Values);
+            Assert.Equal(new[] { 2, 2.5, 3 }, ThroughXml(new ScaleByIncrement(3, 0.5, 2), used).Values);
+            var copy = new ScaleByBounds(2, 0, 1);
+            Assert.Equal(new[] { 0.0, 1 }, copy.Values);
+            ThroughXml(log, copy);
             Assert.Equal(log.Values, copy.Values);
             Assert.Equal("f Hz True", copy.Name + " " + copy.Unit + " " + copy.IsLogarithmic);
+            var clone = log.Clone();
+            Assert.Equal("f Hz", clone.Name + " " + clone.Unit);
+            clone = new ScaleByIncrement(3, 0.5) { Name = "t", Unit = "s" }.Clone();
+            Assert.Equal("t s", clone.Name + " " + clone.Unit);
         }
 
         [Fact]

@@ -96,8 +96,9 @@ namespace RennoVex.Mathematics
 		/// </summary>
 		protected void HandleDoWorkEvents(object sender, DoWorkEventArgs e)
 		{
-			while (Iterate())
+			while (!worker.CancellationPending && Iterate())
 				;
+			e.Cancel = worker.CancellationPending;
 		}
 
 		/// <summary>

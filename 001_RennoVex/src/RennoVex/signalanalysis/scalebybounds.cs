@@ -132,7 +132,7 @@ namespace RennoVex.SignalAnalysis
 
 		public IScale Clone()
 		{
-			ScaleByBounds sbp = new ScaleByBounds(count, startValue, endValue, isLogarithmic);
+			ScaleByBounds sbp = new ScaleByBounds(count, startValue, endValue, isLogarithmic) { Name = name, Unit = unit };
 			return sbp;
 		}
 
@@ -164,6 +164,7 @@ namespace RennoVex.SignalAnalysis
 
 			if (xmlElement.HasChildNodes)
 			{
+				values = null;
 				int tempCount = -1;
 				double tempStartValue = double.NaN;
 				double tempEndValue = double.NaN;

@@ -107,7 +107,7 @@ namespace RennoVex.SignalAnalysis
 
 		public IScale Clone()
 		{
-			ScaleByIncrement sbi = new ScaleByIncrement(count, increment, startValue);
+			ScaleByIncrement sbi = new ScaleByIncrement(count, increment, startValue) { Name = name, Unit = unit };
 			return sbi;
 		}
 
@@ -139,6 +139,7 @@ namespace RennoVex.SignalAnalysis
 
 			if (xmlElement.HasChildNodes)
 			{
+				values = null;
 				int tempCount = -1;
 				double tempStartValue = double.NaN;
 				double tempIncrement = double.NaN;

@@ -23,6 +23,11 @@ namespace RennoVex.Controls
         /// </summary>
         public static void SetDataBinding(this Control control, string propertyName, object dataSource, string dataMember)
         {
+            // Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
+            foreach (Binding binding in control.DataBindings)
+            {
+                binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+            }
             control.DataBindings.Clear();
             control.DataBindings.Add(propertyName, dataSource, dataMember, true, DataSourceUpdateMode.OnValidation);
         }
@@ -32,6 +37,10 @@ namespace RennoVex.Controls
         /// </summary>
         public static void SetDataBinding(this Control control, string propertyName, object dataSource, string dataMember, string formatString)
         {
+            foreach (Binding binding in control.DataBindings)
+            {
+                binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+            }
             control.DataBindings.Clear();
             control.DataBindings.Add(propertyName, dataSource, dataMember, true, DataSourceUpdateMode.OnValidation, null, formatString);
         }
