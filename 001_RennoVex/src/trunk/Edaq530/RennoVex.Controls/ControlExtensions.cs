@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace RennoVex.Controls
@@ -23,13 +22,7 @@ namespace RennoVex.Controls
         /// </summary>
         public static void SetDataBinding(this Control control, string propertyName, object dataSource, string dataMember)
         {
-            // Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
-            foreach (Binding binding in control.DataBindings)
-            {
-                binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
-            }
-            control.DataBindings.Clear();
-            control.DataBindings.Add(propertyName, dataSource, dataMember, true, DataSourceUpdateMode.OnValidation);
+            control.SetDataBinding(propertyName, dataSource, dataMember, string.Empty);
         }
 
         /// <summary>
@@ -37,6 +30,7 @@ namespace RennoVex.Controls
         /// </summary>
         public static void SetDataBinding(this Control control, string propertyName, object dataSource, string dataMember, string formatString)
         {
+            // Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
             foreach (Binding binding in control.DataBindings)
             {
                 binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
