@@ -191,15 +191,8 @@ namespace FTD2XX_NET
           reload = (ushort)(65536 - Math.Min(65535, Math.Max(1, ticks)));
           break;
         case 'M':
-          int n = Math.Max(1, (int)parameters[0]);
-          var sums = new double[3];
-          double now = clock.Elapsed.TotalSeconds;
-          for (int i = 0; i < n; i++)
-          {
-            var scan = GetSums(now);
-            for (int c = 0; c < 3; c++) sums[c] += scan[c];
-          }
-          foreach (var sum in sums) Enqueue((int)Math.Round(sum / n));
+          // the scans it averages are all taken now, so their mean is one scan
+          foreach (var sum in GetSums(clock.Elapsed.TotalSeconds)) Enqueue(sum);
           break;
         case 'S':
           streamStart = clock.Elapsed.TotalSeconds;
