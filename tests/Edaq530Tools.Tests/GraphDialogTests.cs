@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using RennoVex.Controls;
 using Xunit;
@@ -20,8 +19,6 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
-
         [Fact] // L1: number format "F3" typed into the axis editor changes the graph's y scale (0 -> 0.000); "Discard changes" brings "g" and the picture back
         public void AxisEditorEditShowsOnGraphAndDiscardRestores()
         {
@@ -30,12 +27,12 @@ namespace Edaq530Tools.Tests
             using (var form = new AxisEditorForm { ParentGraph = graph, Axis = graph.AxisY })
             {
                 form.Show();
-                Find<TextBox>(form, "numberFormatTextBox").Text = "F3";
+                ProgramTests.Find<TextBox>(form, "numberFormatTextBox").Text = "F3";
                 form.ValidateChildren();
                 Assert.Equal("F3", graph.AxisY.NumberFormat);
                 Assert.NotEqual(before, Picture(graph));
 
-                Find<Button>(form, "discardChangesButton").PerformClick();
+                ProgramTests.Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal("g", graph.AxisY.NumberFormat);
                 Assert.Equal(before, Picture(graph));
             }
@@ -54,25 +51,25 @@ namespace Edaq530Tools.Tests
             using (var form = new CurveEditorForm { ParentGraph = graph, CurveList = graph.Curves })
             {
                 form.Show();
-                Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
+                ProgramTests.Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
                 Assert.Equal(6, graph.Curves[0].Line.Width);
                 Assert.NotEqual(before, Picture(graph));
 
-                Find<Button>(form, "discardChangesButton").PerformClick();
+                ProgramTests.Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal(2, graph.Curves[0].Line.Width);
                 Assert.Equal(before, Picture(graph));
 
-                Find<ComboBox>(form, "curveSelectorComboBox").SelectedIndex = 1;
-                var label = Find<TextBox>(form, "labelTextBox");
+                ProgramTests.Find<ComboBox>(form, "curveSelectorComboBox").SelectedIndex = 1;
+                var label = ProgramTests.Find<TextBox>(form, "labelTextBox");
                 label.Focus();
                 label.Text = "Ramp";
-                Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
-                Find<CheckBox>(form, "visibleCheckBox").Checked = false;
+                ProgramTests.Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
+                ProgramTests.Find<CheckBox>(form, "visibleCheckBox").Checked = false;
                 form.ValidateChildren();
                 Assert.Equal("Ramp 6 False", line.Label + " " + line.Line.Width + " " + line.Visible);
                 Assert.Equal("Data 2 True", graph.Curves[0].Label + " " + graph.Curves[0].Line.Width + " " + graph.Curves[0].Visible);
 
-                Find<Button>(form, "discardChangesButton").PerformClick();
+                ProgramTests.Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal(before, Picture(graph));
             }
         }
