@@ -76,6 +76,21 @@ namespace Edaq530Tools.Tests
             Assert.Equal(new[] { 0.0 }, s.X);
         }
 
+        // Values from sequences that are not counted collections; a signal made without a scale takes values.
+        [Fact]
+        public void ScaledSignalTakesSequencesAndValuesWithoutAGivenScale()
+        {
+            var s = new ScaledSignal(new ScaleByIncrement(1, 0.5), new double[] { 1 });
+            s.AddRange(Enumerable.Range(2, 2).Select(i => (double) i));
+            s.InsertRange(0, Enumerable.Range(0, 1).Select(i => (double) i));
+            Assert.Equal(new double[] { 0, 1, 2, 3 }, s.ToArray());
+            Assert.Equal(new[] { 0, 0.5, 1, 1.5 }, s.X);
+            var unscaled = new ScaledSignal();
+            unscaled.Add(4);
+            Assert.Equal(new[] { 4.0 }, unscaled.ToArray());
+            Assert.Equal(new[] { 0.0 }, unscaled.X);
+        }
+
 #pragma warning disable 618
         // Signal: mean of 1 3 5 and 3 1 7 = 2 2 6, normalised 0 0 1. UnevenSignal: 1/y and y - mean(y).
         [Fact]
@@ -110,9 +125,25 @@ namespace Edaq530Tools.Tests
         {
             var scale = new ScaleByIncrement(1000, 0.01);
             var sine = new ScaledSignal(scale, scale.Values.Select(t => Math.Sin(2 * Math.PI * 0.4 * t)).ToArray());
-            var peaks = new PeakDetector().Transform(sine);
+            var detector = new PeakDetector();
+            var peaks = detector.Transform(sine);
             Assert.Equal(4, peaks.Count);
             Assert.All(Enumerable.Range(1, 3), k => Assert.Equal(2.5, peaks.X[k] - peaks.X[k - 1], 9));
+            Assert.Equal(detector.FindPeaks(sine, 0.01), detector.FindPeaks(sine, 0.01, 20));
+        }
+
+        // sin(2 pi 0.1 t) sampled at 5 Hz for 100 s: 10 peaks, 10 s apart. sin(2 pi 2 t) for 1.5 s: the last
+        // second is not searched (half the 2 s window), so one peak, by the first maximum (t = 0.125 s).
+        [Fact]
+        public void PeakDetectorTakesSlowlySampledAndShortSignals()
+        {
+            var scale = new ScaleByIncrement(500, 0.2);
+            var peaks = new PeakDetector().Transform(new ScaledSignal(scale, scale.Values.Select(t => Math.Sin(2 * Math.PI * 0.1 * t)).ToArray()));
+            Assert.Equal(10, peaks.Count);
+            Assert.All(Enumerable.Range(1, 9), k => Assert.Equal(10, peaks.X[k] - peaks.X[k - 1], 9));
+            scale = new ScaleByIncrement(150, 0.01);
+            peaks = new PeakDetector().Transform(new ScaledSignal(scale, scale.Values.Select(t => Math.Sin(2 * Math.PI * 2 * t)).ToArray()));
+            Assert.Equal(0.125, Assert.Single(peaks.X), 1);
         }
     }
 }

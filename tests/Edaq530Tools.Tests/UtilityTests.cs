@@ -25,6 +25,7 @@ namespace Edaq530Tools.Tests
         public void StringTypeAndFileNameHelpers()
         {
             Assert.Equal("movingAverageFilter", "moving average  filter".Camelise());
+            Assert.Equal("movingAverage", " Moving Average".Camelise());
             Assert.Equal("MovingAverageFilter", "moving average filter".Pascalise());
 
             MultipleExtensionFileName name = "/data/run.tar.gz";

@@ -129,7 +129,7 @@ namespace RennoVex.SignalAnalysis
                 return;
             }
 
-            int index = 0;
+            int index = count;
             // Find the starting index
             for (int i = 0; i < count; i++)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace RennoVex
@@ -37,6 +38,7 @@ namespace RennoVex
             isLocalFormat = currentFormat.NumberDecimalSeparator == ",";
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool TryParse(string s, out double result)
         {
             if (double.TryParse(s, numberStyle, currentFormat, out result))
@@ -72,6 +74,7 @@ namespace RennoVex
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool TryParse(string s, out DateTime result)
         {
             if (DateTime.TryParse(s, currentCulture, dateTimeStyle, out result))

@@ -13,12 +13,11 @@ namespace RennoVex
                 if (char.IsWhiteSpace(text[i]))
                 {
                     hasSpace = true;
-                    firstWord = false;
                 }
                 else
                 {
-                    toUpper = isPascalCase && firstWord != false || hasSpace;
-                    result += toUpper ? char.ToUpper(text[i]) : text[i];
+                    toUpper = firstWord ? isPascalCase : hasSpace;
+                    result += toUpper ? char.ToUpper(text[i]) : firstWord ? char.ToLower(text[i]) : text[i];
                     hasSpace = toUpper = firstWord = false;
                 }
             }

@@ -41,7 +41,7 @@ namespace RennoVex.SignalAnalysis
 		{
 			double minTimeBetweenPeaks = 2.0;
 			int stepSizeBetweenPeaks = (int)(minTimeBetweenPeaks / dt);
-			int length = (maxT < 0.0 ? original.Count : (int)((maxT + minTimeBetweenPeaks / 2.0) / dt + 1.0));
+			int length = (maxT < 0.0 ? original.Count : Math.Min(original.Count, (int)((maxT + minTimeBetweenPeaks / 2.0) / dt + 1.0)));
 			double[] dArray = new double[original.Count];
 			List<int> peakPositions = new List<int>(length);
 
@@ -74,11 +74,11 @@ namespace RennoVex.SignalAnalysis
 			dArray[length - 1] = dArray[length - 2];
 
 			// Peaks are the downward zero crossings of the derivative
-			pieceLength = (int)(0.1 / dt);
+			pieceLength = Math.Max(1, (int)(0.1 / dt));
 			lastPeakPosition = 0;
 			oldLevel = 0.0;
 			level = 0.0;
-			for (n = 0; n < stepSizeBetweenPeaks; n++)
+			for (n = 0; n < stepSizeBetweenPeaks && n < length; n++)
 			{
 				if (level > dArray[n])
 					level = dArray[n];
@@ -87,7 +87,7 @@ namespace RennoVex.SignalAnalysis
 
 			for (int i = 0; i < length - stepSizeBetweenPeaks / 2; i++)
 			{
-				if (oldLevel >= level && dArray[i] < level && (i - lastPeakPosition) > (0.1 / dt))
+				if (oldLevel >= level && dArray[i] < level && (i - lastPeakPosition) > Math.Max(1.0, 0.1 / dt))
 				{
 					peakPositions.Add(i);
 					peakCount++;

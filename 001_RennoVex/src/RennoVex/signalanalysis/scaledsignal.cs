@@ -57,7 +57,7 @@ namespace RennoVex.SignalAnalysis
 			this.xScale = xScale;
 		}
 
-		public ScaledSignal() : this((IScale) null) { }
+		public ScaledSignal() : this(new ScaleByIncrement(0, 1.0)) { }
 
 		#region List<double> overrides
 
@@ -115,8 +115,9 @@ namespace RennoVex.SignalAnalysis
 
 		public new void AddRange(IEnumerable<double> collection)
 		{
-			xScale.Count += (collection as ICollection<double>).Count;
+			int oldCount = this.Count;
 			base.AddRange(collection);
+			xScale.Count += this.Count - oldCount;
 		}
 
 		public new void Clear()
@@ -133,8 +134,9 @@ namespace RennoVex.SignalAnalysis
 
 		public new void InsertRange(int index, IEnumerable<double> collection)
 		{
-			xScale.Count += (collection as ICollection<double>).Count;
+			int oldCount = this.Count;
 			base.InsertRange(index, collection);
+			xScale.Count += this.Count - oldCount;
 		}
 
 		public new bool Remove(double item)
