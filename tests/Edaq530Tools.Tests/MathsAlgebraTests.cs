@@ -45,6 +45,14 @@ namespace Edaq530Tools.Tests
             Assert.Throws<InvalidOperationException>(() => Vector.GetDotProduct(new double[] { 1 }, new double[] { 1, 2 }));
         }
 
+        // [[1,2],[2,4]] has rank 1: the system has no unique solution.
+        [Fact]
+        public void MatrixRefusesASingularSystem()
+        {
+            var a = new Matrix(new double[,] { { 1, 2 }, { 2, 4 } });
+            Assert.Throws<InvalidOperationException>(() => Matrix.Solve(a, Matrix.CreateColumnVector(new double[] { 3, 6 })));
+        }
+
         // L9. 100 samples over 1 s of 2 sin(2 pi 5 t + 0.5) + sin(2 pi 12 t + 1), fitted from guesses near them.
         [Fact]
         public void GaussNewtonFitsTheAmplitudesFrequenciesAndPhasesOfSines()

@@ -42,6 +42,10 @@ namespace Edaq530Tools.Tests
             var cross = Fourier.CrossSpectrum(Wave(3, 5, Math.Sin), Wave(2, 5, Math.Cos), SpectrumType.OneSided);
             Assert.Equal(0, cross[5].Real, 9);
             Assert.Equal(3, cross[5].Imaginary, 9);
+
+            // A longer second signal is taken over the first one's 64 samples.
+            var longer = Enumerable.Range(0, 80).Select(i => 2 * Math.Cos(2 * Math.PI * 5 * i / 64.0)).ToArray();
+            Assert.Equal(3, Fourier.CrossSpectrum(Wave(3, 5, Math.Sin), longer, SpectrumType.OneSided)[5].Imaginary, 9);
         }
 
         [Theory]

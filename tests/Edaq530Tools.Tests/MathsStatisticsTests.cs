@@ -8,6 +8,7 @@ using RennoVex.Diagnostics;
 using RennoVex.Mathematics;
 using RennoVex.Mathematics.Arithmetics;
 using RennoVex.Medical;
+using RennoVex.SignalAnalysis;
 using RennoVex.Stochastic;
 using Xunit;
 
@@ -46,6 +47,16 @@ namespace Edaq530Tools.Tests
             Assert.Equal(new double[] { 3, 8 }, list.Add(new double[] { 1, 4 }));
             Assert.Equal(new double[] { 1, 0 }, list.Subtract(new double[] { 1, 4 }));
             Assert.Equal(2, new[] { 1, double.NaN, 3 }.GetMean());
+        }
+
+        // A constant list or signal lies at its minimum: it normalises to zeros.
+        [Fact]
+        public void NormalisingAConstantGivesZeros()
+        {
+            Assert.Equal(new double[] { 0, 0, 0 }, new double[] { 2, 2, 2 }.Normalise());
+#pragma warning disable 618
+            Assert.Equal(new double[] { 0, 0 }, Signal.Normalise(new Signal(new ScaleByIncrement(2, 1.0), new double[] { 3, 3 })).YValues);
+#pragma warning restore 618
         }
 
         [Fact]
@@ -106,6 +117,13 @@ namespace Edaq530Tools.Tests
             Assert.True(DurationConverter.ConvertDuration(cycle["a"].Duration.Value, "ms") >= 19);
             Assert.Equal(1000, DurationConverter.ConvertDuration(Stopwatch.Frequency, "ms"), 9);
             Assert.Contains("on the basis of 1 observations", cycle.ToString());
+
+            // A second cycle without "b": "b" takes no share of it.
+            cycle.Start("a");
+            cycle.Stop();
+            Assert.Null(cycle["b"].Share);
+            Assert.Equal(1, cycle["b"].ShareStatistics.Count);
+            Assert.Equal(100, cycle["a"].Share.Value, 9);
         }
 
         // L7. {1, 3, 5}: mean 3, sample SD 2, standard error 2/sqrt(3).
@@ -190,6 +208,8 @@ namespace Edaq530Tools.Tests
             Assert.Equal(50, sequence.Parameters.OfType<Pnn50>().Single().Value, 9);
             Assert.Equal(0.21 / (5 * Math.Sqrt(2)), sequence.Parameters.OfType<ShortTermVariability>().Single().Value, 9);
             Assert.Equal(0.065, sequence.Parameters.OfType<SuccessiveDifferenceRms>().Single().Value, 9);
+            // The same differences in milliseconds.
+            Assert.Equal(50, new Pnn50("ms").Evaluate(new double[] { 100, -20, -80, 10 }), 9);
         }
 
         // L13. Exponent 2 on [1, 10]: c = 1/0.9, expected value c ln 10; the minimum found is 1, the maximum 10.

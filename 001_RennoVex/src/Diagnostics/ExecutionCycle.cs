@@ -51,6 +51,11 @@ namespace RennoVex.Diagnostics
 			
 			phaseInProgress = null;
 			
+			// Forget the phases' durations of the previous cycle...
+			foreach (var pair in this) {
+				pair.Value.Clear();
+			}
+			
 			if (!string.IsNullOrEmpty(startingPhaseName)) {
 				StartPhase(startingPhaseName);
 			}

@@ -78,6 +78,14 @@ namespace RennoVex.Diagnostics
 			return share;
 		}
 		
+		/// <summary>
+		/// Clears the duration and share recorded in the previous cycle.
+		/// </summary>
+		public void Clear() {
+			duration = null;
+			share = null;
+		}
+		
 		public void Reset() {
 			duration = null;
 			share = null;

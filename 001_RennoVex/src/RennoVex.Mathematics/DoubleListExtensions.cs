@@ -315,7 +315,7 @@ namespace RennoVex.Mathematics
 					max = list[ii];
 			}
 
-			multiplier = 1 / (max - min);
+			multiplier = max > min ? 1 / (max - min) : 0;
 
 			for (int ii = 0; ii < list.Count; ii++)
 				newList[ii] = (list[ii] - min) * multiplier;

@@ -149,11 +149,12 @@ namespace RennoVex.Mathematics
 			if (worker == null)
 				return;
 
-			iterations = 0;
-			error = double.NaN;
-
 			if (!worker.IsBusy)
+			{
+				iterations = 0;
+				error = double.NaN;
 				worker.RunWorkerAsync();
+			}
 		}
 
 		/// <summary>

@@ -132,7 +132,7 @@ namespace RennoVex.Mathematics
 		/// <summary>
 		/// Gets the inversion of this matrix.
 		/// </summary>
-		/// <exception cref="InvalidOperationException">Thrown whenever a non-square matrix is inverted.</exception>
+		/// <exception cref="InvalidOperationException">Thrown whenever a non-square or singular matrix is inverted.</exception>
 		public Matrix Inverse
 		{
 			get
@@ -601,7 +601,8 @@ namespace RennoVex.Mathematics
 			double[][] augmentedArray = CreateAugmentedArray(left, right);
 			Matrix result = new Matrix(left.Length, right[0].Length);
 			int leftColumns = left[0].Length;
-			GaussJordan(ref augmentedArray);
+			if (!GaussJordan(ref augmentedArray))
+				throw new InvalidOperationException("The matrix is singular: the system has no unique solution.");
 
 			for (int ii = 0; ii < result.RowCount; ii++)
 				for (int jj = 0; jj < result.ColumnCount; jj++)

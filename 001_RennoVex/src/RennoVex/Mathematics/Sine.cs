@@ -76,15 +76,15 @@ namespace RennoVex.Mathematics
 
             double parsedAmplitude;
             var childNode = xmlElement.SelectSingleNode("child::Amplitude");
-            this.amplitude = RobustParser.TryParse(childNode.InnerXml, out parsedAmplitude) ? parsedAmplitude : double.NaN;
+            this.amplitude = childNode != null && RobustParser.TryParse(childNode.InnerXml, out parsedAmplitude) ? parsedAmplitude : double.NaN;
 
             double parsedFrequency;
             childNode = xmlElement.SelectSingleNode("child::Frequency");
-            this.frequency = RobustParser.TryParse(childNode.InnerXml, out parsedFrequency) ? parsedFrequency : double.NaN;
+            this.frequency = childNode != null && RobustParser.TryParse(childNode.InnerXml, out parsedFrequency) ? parsedFrequency : double.NaN;
 
             double parsedPhase;
             childNode = xmlElement.SelectSingleNode("child::Phase");
-            this.phase = RobustParser.TryParse(childNode.InnerXml, out parsedPhase) ? parsedPhase : double.NaN;
+            this.phase = childNode != null && RobustParser.TryParse(childNode.InnerXml, out parsedPhase) ? parsedPhase : double.NaN;
         }
 
         public double GetValue(double time)
@@ -111,8 +111,8 @@ namespace RennoVex.Mathematics
 
             for (int i = 0; i < values.Length; i++)
             {
-                t += dt;
                 values[i] = this.GetValue(t);
+                t += dt;
             }
 
             return values;

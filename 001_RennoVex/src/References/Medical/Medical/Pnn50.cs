@@ -8,19 +8,33 @@ namespace RennoVex.Medical
     /// </summary>
     public class Pnn50 : SuccessiveDifferenceParameter
     {
-        public Pnn50()
+        protected string intervalUnit;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pnn50"/> class for intervals in the given unit (s or ms).
+        /// </summary>
+        public Pnn50(string intervalUnit)
             : base()
         {
+            this.intervalUnit = intervalUnit;
             unit = "%";
             name = "PNN50 (percentage of successive differences longer than 50 ms)";
             value = double.NaN;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pnn50"/> class for intervals in seconds.
+        /// </summary>
+        public Pnn50()
+            : this("s")
+        {
         }
 
         #region Parameter evaluation
 
         public override double Evaluate(IList<double> intervals)
         {
-            double thr = (unit == "ms") ? 50 : 0.05;
+            double thr = (intervalUnit == "ms") ? 50 : 0.05;
             double sum = 0;
             for (int index = 0; index < intervals.Count; index++)
             {

@@ -120,7 +120,7 @@ namespace RennoVex.SignalAnalysis
             };
 
             double range = max - min;
-            return (1.0 / range) * (signal - min);
+            return (range > 0 ? 1.0 / range : 0) * (signal - min);
         }
 
         #region Unary Operations

@@ -69,13 +69,13 @@ namespace RennoVex.SignalAnalysis
             double result;
             
             var current = xmlElement.SelectSingleNode("child::Amplitude");
-            amplitude = RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
+            amplitude = current != null && RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
 
             current = xmlElement.SelectSingleNode("child::Frequency");
-            frequency = RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
+            frequency = current != null && RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
 
             current = xmlElement.SelectSingleNode("child::Phase");
-            phase = RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
+            phase = current != null && RobustParser.TryParse(current.InnerXml, out result) ? result : double.NaN;
         }
 
         //Value retrieval methods

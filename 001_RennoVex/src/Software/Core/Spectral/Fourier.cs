@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Mathematics = RennoVex.Mathematics;
 
 namespace RennoVex.Spectral.Fftw
@@ -58,8 +59,8 @@ namespace RennoVex.Spectral.Fftw
             int spectrumCount = type == SpectrumType.OneSided ? sampleCount / 2 : sampleCount;
             Mathematics.Complex s1s2;
 
-            Mathematics.Complex[] R1 = RealTransformForwards(signal1);
-            Mathematics.Complex[] R2 = RealTransformForwards(signal2);
+            Mathematics.Complex[] R1 = RealTransformForwards(signal1.Take(sampleCount).ToArray());
+            Mathematics.Complex[] R2 = RealTransformForwards(signal2.Take(sampleCount).ToArray());
             Mathematics.Complex[] csd = new Mathematics.Complex[spectrumCount];
 
             if(type == SpectrumType.OneSided)
