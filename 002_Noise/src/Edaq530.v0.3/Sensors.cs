@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using RennoVex.Core.Mathematics;
 using System.Xml;
 
@@ -88,10 +89,10 @@ namespace Noise.DataAcquisition
 			{
 				XmlNode xmlNode = xmlElement.SelectSingleNode ( "child::Intercept" );
 				double d;
-				intercept = double.TryParse ( xmlNode.InnerXml, out d ) ? d : double.NaN;
+				intercept = double.TryParse ( xmlNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d ) ? d : double.NaN;
 
 				xmlNode = xmlElement.SelectSingleNode ( "child::Slope" );
-				slope = double.TryParse ( xmlNode.InnerXml, out d ) ? d : double.NaN;
+				slope = double.TryParse ( xmlNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d ) ? d : double.NaN;
 			}
 
 		}
@@ -129,11 +130,11 @@ namespace Noise.DataAcquisition
 			xmlElement.SetAttribute ( "type", "Linear" );
 
 			v1.SetAttribute ( "unit", unit );
-			v1.InnerXml = intercept.ToString ( );
+			v1.InnerXml = intercept.ToString ( CultureInfo.InvariantCulture );
 			xmlElement.AppendChild ( v1 );
 
 			v2.SetAttribute ( "unit", !string.IsNullOrEmpty ( unit ) ? string.Format ( "({0})/V", unit ) : "1/V" );
-			v2.InnerXml = slope.ToString ( );
+			v2.InnerXml = slope.ToString ( CultureInfo.InvariantCulture );
 			xmlElement.AppendChild ( v2 );
 
 			return xmlElement;
@@ -394,13 +395,13 @@ namespace Noise.DataAcquisition
 
 				XmlNode xmlNode = xmlElement.SelectSingleNode ( "child::Coefficient" );
 				double d;
-				coefficient = double.TryParse ( xmlNode.InnerXml, out d ) ? d : DefaultCoefficient;
+				coefficient = double.TryParse ( xmlNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d ) ? d : DefaultCoefficient;
 
 				xmlNode = xmlElement.SelectSingleNode ( "child::Reference/Resistance" );
-				referenceResistance = double.TryParse ( xmlNode.InnerXml, out d ) ? d : DefaultReferenceResistance;
+				referenceResistance = double.TryParse ( xmlNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d ) ? d : DefaultReferenceResistance;
 
 				xmlNode = xmlElement.SelectSingleNode ( "child::ProbeResistance" );
-				probeResistance = double.TryParse ( xmlNode.InnerXml, out d ) ? d : DefaultProbeResistance;
+				probeResistance = double.TryParse ( xmlNode.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d ) ? d : DefaultProbeResistance;
 
 				CalculateRInfinity ( );
 
@@ -472,21 +473,21 @@ namespace Noise.DataAcquisition
 			xmlElement.SetAttribute ( "type", "Thermistor" );
 
 			v1.SetAttribute ( "unit", "K" );
-			v1.InnerXml = coefficient.ToString ( );
+			v1.InnerXml = coefficient.ToString ( CultureInfo.InvariantCulture );
 			xmlElement.AppendChild ( v1 );
 
 			v3.SetAttribute ( "unit", "K" );
-			v3.InnerXml = referenceTemperature.ToString ( );
+			v3.InnerXml = referenceTemperature.ToString ( CultureInfo.InvariantCulture );
 			v2.AppendChild ( v3 );
 
 			v4.SetAttribute ( "unit", "Ω" );
-			v4.InnerXml = referenceResistance.ToString ( );
+			v4.InnerXml = referenceResistance.ToString ( CultureInfo.InvariantCulture );
 			v2.AppendChild ( v4 );
 
 			xmlElement.AppendChild ( v2 );
 
 			v5.SetAttribute ( "unit", "Ω" );
-			v5.InnerXml = probeResistance.ToString ( );
+			v5.InnerXml = probeResistance.ToString ( CultureInfo.InvariantCulture );
 			xmlElement.AppendChild ( v5 );
 
 			return xmlElement;

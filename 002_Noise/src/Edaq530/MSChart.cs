@@ -286,7 +286,7 @@ namespace System.Windows.Forms.DataVisualization
                 if (level2.Points.Count > 0) clipBoardText += "Level 2" + unit + "\t";
                 else clipBoardText += "\t";
                 if (upCrossings.Points.Count > 0) clipBoardText += "t up [s]" + "\t" + yAxisLabel + "\t";
-                else clipBoardText += "\t";
+                else clipBoardText += "\t\t";
                 if (downCrossings.Points.Count > 0) clipBoardText += "t down [s]" + "\t" + yAxisLabel + "\t";
                 else clipBoardText += "\t";
                 clipBoardText = clipBoardText.Trim("\t".ToCharArray());
@@ -298,6 +298,7 @@ namespace System.Windows.Forms.DataVisualization
                 if (i < level1.Points.Count) clipBoardText += level1.Points[i].YValues[0].ToString() + "\t";
                 else clipBoardText += "\t";
                 if (i < level2.Points.Count) clipBoardText += level2.Points[i].YValues[0].ToString() + "\t";
+                else clipBoardText += "\t";
                 if (i < upCrossings.Points.Count) {
                     clipBoardText += upCrossings.Points[i].XValue.ToString() + "\t";
                     clipBoardText += upCrossings.Points[i].YValues[0].ToString() + "\t";
@@ -411,6 +412,15 @@ namespace System.Windows.Forms.DataVisualization
             else {
                 ChartAreas[0].AxisY.Title = "U [V]";
             }
+        }
+
+        /// <summary>
+        /// Releases the update timer with the control.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) timer.Dispose();
+            base.Dispose(disposing);
         }
 
         [EditorBrowsable]

@@ -106,7 +106,7 @@ namespace GenericMonitor
             // fetch SamplingFrequency element
             XmlNode samplingFrequencyElement = xmlElement.SelectSingleNode("child::SamplingFrequency");
             double x;
-            samplingFrequency = double.TryParse(samplingFrequencyElement.InnerXml, out x) ? x : 100;
+            samplingFrequency = double.TryParse(samplingFrequencyElement.InnerXml, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x) ? x : 100;
            
             // fetch RefreshInterval element
             XmlNode refreshIntervalElement = xmlElement.SelectSingleNode("child::RefreshInterval");
@@ -122,7 +122,7 @@ namespace GenericMonitor
 
             // fetch XScale/Title element
             XmlNode xScaleTitleElement = xmlElement.SelectSingleNode("child::XScale/Title");
-            xScaleTitle = xScaleTitleElement.InnerXml;
+            xScaleTitle = xScaleTitleElement.InnerText;
 
             // fetch XScale/Points element
             XmlNode xScalePointsElement = xmlElement.SelectSingleNode("child::XScale/Points");
@@ -183,7 +183,7 @@ namespace GenericMonitor
             XmlElement dataBufferSizeElement    = context.CreateElement("DataBufferSize");
 
             samplingFrequencyElement.SetAttribute("unit", "Hz");
-            samplingFrequencyElement.InnerXml = samplingFrequency.ToString();
+            samplingFrequencyElement.InnerXml = samplingFrequency.ToString(System.Globalization.CultureInfo.InvariantCulture);
             measurementElement.AppendChild(samplingFrequencyElement);
 
             refreshIntervalElement.SetAttribute("unit", "ms");
@@ -192,7 +192,7 @@ namespace GenericMonitor
 
             if (averagesElement != null) measurementElement.AppendChild(averagesElement);
 
-            xScaleTitleElement.InnerXml = xScaleTitle;
+            xScaleTitleElement.InnerText = xScaleTitle;
             xScaleElement.AppendChild(xScaleTitleElement);
             xScalePointsElement.InnerXml = xScalePoints.ToString();
             xScaleElement.AppendChild(xScalePointsElement);

@@ -77,15 +77,15 @@ namespace Noise.DataAcquisition
 
         childNode = xmlElement.SelectSingleNode("child::Name");
         if (childNode != null)
-          name = childNode.InnerXml;
+          name = childNode.InnerText;
 
         childNode = xmlElement.SelectSingleNode("child::Quantity");
         if (childNode != null)
-          quantity = childNode.InnerXml;
+          quantity = childNode.InnerText;
 
         childNode = xmlElement.SelectSingleNode("child::Unit");
         if (childNode != null)
-          unit = childNode.InnerXml;
+          unit = childNode.InnerText;
       }
     }
 
@@ -195,13 +195,13 @@ namespace Noise.DataAcquisition
       XmlElement quantityEle = context.CreateElement("Quantity");
       XmlElement unitEle = context.CreateElement("Unit");
 
-      nameEle.InnerXml = name;
+      nameEle.InnerText = name;
       returnValue.AppendChild(nameEle);
 
-      quantityEle.InnerXml = quantity;
+      quantityEle.InnerText = quantity;
       returnValue.AppendChild(quantityEle);
 
-      unitEle.InnerXml = unit;
+      unitEle.InnerText = unit;
       returnValue.AppendChild(unitEle);
 
       return returnValue;

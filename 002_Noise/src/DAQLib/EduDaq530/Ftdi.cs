@@ -125,7 +125,7 @@ namespace Noise.DataAcquisition
         case Handshake.XOnXOff: flowctrl = 0x400; break;
         default: flowctrl = 0x0; break;
         }
-        status = SetFlowControl(flowctrl, 0, 0);
+        status = SetFlowControl(flowctrl, 0x11, 0x13); // XON (DC1) and XOFF (DC3), used in XOnXOff mode only
         CheckStatus(true);
       }
     }
@@ -205,7 +205,7 @@ namespace Noise.DataAcquisition
           CheckStatus(true);
         }
         else
-          serialNumber = null;
+          return null; // the serial number set for Open is kept
 
         return serialNumber;
       }

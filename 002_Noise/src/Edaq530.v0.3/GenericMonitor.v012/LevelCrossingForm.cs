@@ -205,8 +205,12 @@ namespace RennoVex.Controls
 
 			base.OnEnabledChanged ( e );
 
-			if ( !Enabled )
+			if ( !Enabled && isActive )
+			{
 				isActive = false;
+				SetActiveState ( );
+				OnUpdated ( new EventArgs ( ) );
+			}
 
 			activeCheckBox.Checked = isActive;
 

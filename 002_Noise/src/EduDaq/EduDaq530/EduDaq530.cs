@@ -152,20 +152,25 @@ namespace Noise.DataAcquisition
       string terminator = "§";
       byte[] terminatorBytes = ConvertToBytes(terminator, null);
 
-      Send(sentBytes);
-
-      while (receiving)
+      try
       {
-        Port.Write(terminatorBytes);
-        byte[] recievedByte = Port.Read(1);
-        
-        receiving = recievedByte[0] != terminatorBytes[0];
-        
-        if (receiving)
-          returnValue += encoding.GetString(recievedByte);
-      }
+        Send(sentBytes);
 
-      ready.Set();
+        while (receiving)
+        {
+          Port.Write(terminatorBytes);
+          byte[] recievedByte = Port.Read(1);
+          
+          receiving = recievedByte[0] != terminatorBytes[0];
+          
+          if (receiving)
+            returnValue += encoding.GetString(recievedByte);
+        }
+      }
+      finally
+      {
+        ready.Set();
+      }
 
       return returnValue;
     }
@@ -178,14 +183,21 @@ namespace Noise.DataAcquisition
       ready.Reset();
 
       byte[] bytes = ConvertToBytes(MeasureCommand, new byte[] { averages > 0 ? averages : (byte)1 });
-      Send(bytes);
+      double[] converted;
 
-      int CaseMeasure = 4;
-      byte[] received = Port.Read(CaseMeasure);
+      try
+      {
+        Send(bytes);
 
-      double[] converted = ConvertToVoltages(received);
+        int CaseMeasure = 4;
+        byte[] received = Port.Read(CaseMeasure);
 
-      ready.Set();
+        converted = ConvertToVoltages(received);
+      }
+      finally
+      {
+        ready.Set();
+      }
 
       return converted;
     }
@@ -257,9 +269,14 @@ namespace Noise.DataAcquisition
       
       ready.Reset();
       
-      Send(ConvertToBytes(command, parameters));
-      
-      ready.Set();
+      try
+      {
+        Send(ConvertToBytes(command, parameters));
+      }
+      finally
+      {
+        ready.Set();
+      }
     }
 
     public void Send(string command)
@@ -269,9 +286,14 @@ namespace Noise.DataAcquisition
       
       ready.Reset();
       
-      Send(ConvertToBytes(command, null));
-      
-      ready.Set();
+      try
+      {
+        Send(ConvertToBytes(command, null));
+      }
+      finally
+      {
+        ready.Set();
+      }
     }
 
     public void SetAdc(Adc adc, string channel, double gain)
@@ -372,8 +394,10 @@ namespace Noise.DataAcquisition
         activeAdc = Adc.NotDefined;
         throw e;
       }
-     
-      ready.Set();
+      finally
+      {
+        ready.Set();
+      }
     }
 
     public void SetDac(Dac dac, double voltage)
@@ -441,8 +465,10 @@ namespace Noise.DataAcquisition
         resistanceSwitching = ResistanceSwitching.NotDefined;
         throw e;
       }
-     
-      ready.Set();
+      finally
+      {
+        ready.Set();
+      }
     }
 
     public void SetSamplingFrequency(double samplingFrequency)
@@ -472,8 +498,10 @@ namespace Noise.DataAcquisition
         this.samplingFrequency = null;
         throw e;
       }
-
-      ready.Set();
+      finally
+      {
+        ready.Set();
+      }
     }
 
     public void SetTriggerInversion(bool invert)
@@ -517,7 +545,15 @@ namespace Noise.DataAcquisition
 
       byte[] bytes = ConvertToBytes(StartSamplingCommand, null);
 
-      Send(bytes);
+      try
+      {
+        Send(bytes);
+      }
+      catch
+      {
+        ready.Set(); // no worker is started to set it again
+        throw;
+      }
 
       worker = new BackgroundWorker();
       worker.WorkerSupportsCancellation = true;

@@ -44,7 +44,8 @@ namespace Noise.DataAcquisition
         public byte[] Read(int count)
         {
             byte[] buffer = new byte[count];
-            Read(buffer, 0, count);
+            for (int read = 0; read < count;)
+                read += Read(buffer, read, count - read);
             return buffer;
         }
 
@@ -57,7 +58,7 @@ namespace Noise.DataAcquisition
             if (BytesToRead > 0)
             {
                 byte[] buffer = new byte[BytesToRead];
-                Read(buffer, 0, BytesToRead);
+                Read(buffer, 0, buffer.Length);
                 return buffer;
             }
             return null;

@@ -123,9 +123,12 @@ namespace Noise.DataAcquisition
                 LogType type = this.logType;
 
                 int interval = this.timer.Interval;
+                bool enabled = this.timer.Enabled;
+                this.timer.Dispose();
                 this.timer = new System.Windows.Forms.Timer();
                 this.timer.Interval = interval;
                 this.timer.Tick += (sender, e) => { TextLog(); };
+                this.timer.Enabled = enabled;
             }
         }
 

@@ -222,21 +222,26 @@ namespace Noise.DataAcquisition
             byte[] sentinelBuffer = ConvertToBytes(terminator, null);
             byte[] readBuffer;
 
-            Send(writeBuffer);
             byte chr;
-            do
+            try
             {
-                Port.Write(sentinelBuffer);
-                readBuffer = Port.Read(1);
-                chr = readBuffer[0];
-                collecting = chr != sentinelBuffer[0];
-                if (collecting)
+                Send(writeBuffer);
+                do
                 {
-                    textInfo += encoding.GetString(readBuffer);
-                }
-            } while (collecting);
-
-            ready.Set();
+                    Port.Write(sentinelBuffer);
+                    readBuffer = Port.Read(1);
+                    chr = readBuffer[0];
+                    collecting = chr != sentinelBuffer[0];
+                    if (collecting)
+                    {
+                        textInfo += encoding.GetString(readBuffer);
+                    }
+                } while (collecting);
+            }
+            finally
+            {
+                ready.Set();
+            }
 
             return textInfo;
         }
@@ -258,11 +263,16 @@ namespace Noise.DataAcquisition
             double[] voltages;
             int readCount = 6;
 
-            Send(writeBuffer);
-            readBuffer = Port.Read(readCount);
-            voltages = ConvertToVoltages(readBuffer);
-
-            ready.Set();
+            try
+            {
+                Send(writeBuffer);
+                readBuffer = Port.Read(readCount);
+                voltages = ConvertToVoltages(readBuffer);
+            }
+            finally
+            {
+                ready.Set();
+            }
 
             return voltages;
         }
@@ -299,8 +309,14 @@ namespace Noise.DataAcquisition
             CheckIfReady();
 
             ready.Reset();
-            Send(ConvertToBytes(command, parameters));
-            ready.Set();
+            try
+            {
+                Send(ConvertToBytes(command, parameters));
+            }
+            finally
+            {
+                ready.Set();
+            }
         }
 
         /// <summary>
@@ -313,8 +329,14 @@ namespace Noise.DataAcquisition
             CheckIfReady();
 
             ready.Reset();
-            Send(ConvertToBytes(command, null));
-            ready.Set();
+            try
+            {
+                Send(ConvertToBytes(command, null));
+            }
+            finally
+            {
+                ready.Set();
+            }
         }
 
         /// <summary>
@@ -362,8 +384,10 @@ namespace Noise.DataAcquisition
                 this.samplingFrequency = null;
                 throw ex;
             }
-
-            ready.Set();
+            finally
+            {
+                ready.Set();
+            }
         }
 
         /// <summary>
@@ -400,7 +424,15 @@ namespace Noise.DataAcquisition
             ready.Reset();
 
             byte[] writeBuffer = ConvertToBytes(StartSamplingCommand, null);
-            Send(writeBuffer);
+            try
+            {
+                Send(writeBuffer);
+            }
+            catch
+            {
+                ready.Set(); // no worker is started to set it again
+                throw;
+            }
 
             worker = new BackgroundWorker();
             worker.WorkerSupportsCancellation = true;

@@ -58,12 +58,16 @@ namespace RennoVex.SignalAnalysis
       const double twoPi = (2 * System.Math.PI);
       double value;
       Signal result = new Signal(timeScale, new double[timeScale.Count]);
+      double[] phases = new double[frequencyScale.Count];
+
+      for (int j = 0; j < frequencyScale.Count; j++)
+        phases[j] = twoPi * random.NextDouble();
       
       for (int i = 0; i < timeScale.Count; i++)
 	    {
         value = 0.0;
 		    for (int j = 0; j < frequencyScale.Count; j++)
-  		    value +=  System.Math.Sin(twoPi*frequencyScale[j]*timeScale[i] + twoPi * random.NextDouble());
+  		    value +=  System.Math.Sin(twoPi*frequencyScale[j]*timeScale[i] + phases[j]);
         
         result[i] = value;
 	    }

@@ -21,7 +21,7 @@ namespace RennoVex.Core
                 foreach (System.Collections.DictionaryEntry entry in exception.Data)
                 {
                     report += entry.Key.ToString() + ": ";
-                    report += entry.Value.ToString() + System.Environment.NewLine;
+                    report += entry.Value + System.Environment.NewLine;
                 }
             }
             if (showStackTrace)

@@ -161,11 +161,11 @@ namespace RennoVex.Core
                         switch (node.Name)
                         {
                             case "Minimum":
-                                valid &= double.TryParse(node.InnerXml, out min);
+                                valid &= double.TryParse(node.InnerXml, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out min);
                                 valid &= bool.TryParse(node.Attributes["included"].Value, out incMin);
                                 break;
                             case "Maximum":
-                                valid &= double.TryParse(node.InnerXml, out max);
+                                valid &= double.TryParse(node.InnerXml, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out max);
                                 valid &= bool.TryParse(node.Attributes["included"].Value, out incMax);
                                 break;
                         }
@@ -203,11 +203,11 @@ namespace RennoVex.Core
                 intervalNode.SetAttribute("unit", this.unit);
             System.Xml.XmlElement minNode = context.CreateElement("Minimum");
             minNode.SetAttribute("included", this.includeMinimum.ToString());
-            minNode.InnerXml = this.minimum.ToString();
+            minNode.InnerXml = this.minimum.ToString(System.Globalization.CultureInfo.InvariantCulture);
             intervalNode.AppendChild(minNode);
             minNode = context.CreateElement("Maximum");
             minNode.SetAttribute("included", this.includeMaximum.ToString());
-            minNode.InnerXml = this.maximum.ToString();
+            minNode.InnerXml = this.maximum.ToString(System.Globalization.CultureInfo.InvariantCulture);
             intervalNode.AppendChild(minNode);
             return intervalNode;
         }

@@ -66,10 +66,10 @@ namespace RennoVex.Core
         /// <returns>The array of extracted elements.</returns>
         public T[] GetOrderedArray(int startIndex, int length)
         {
-            if (startIndex < 0)
-                startIndex = 0;
             if (startIndex >= this.count)
                 startIndex = this.count - 1;
+            if (startIndex < 0)
+                startIndex = 0;
             if (length < 1)
                 length = 1;
             T[] orderedArray = new T[length];
