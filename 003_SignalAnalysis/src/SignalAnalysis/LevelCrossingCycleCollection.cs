@@ -127,7 +127,7 @@ namespace RennoVex.SignalAnalysis
         public void GetCrossings(double startX, out double[] upX, out double[] upY, out double[] downX, out double[] downY)
         {
             double[] emptyVector;
-            int startIndex = 0;
+            int startIndex = this.count;
             if ( this.count < 1 )
             {
                 emptyVector = new double[0];

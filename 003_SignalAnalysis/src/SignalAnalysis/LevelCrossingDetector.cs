@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using RennoVex.Core;
 
@@ -163,10 +164,10 @@ namespace RennoVex.SignalAnalysis
 
             XmlNode node = xmlElement.SelectSingleNode("child::Level");
             double doubleParseResult;
-            this.level = Double.TryParse(node.InnerXml, out doubleParseResult) ? doubleParseResult : 1.0;
+            this.level = Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleParseResult) ? doubleParseResult : 1.0;
 
             node = xmlElement.SelectSingleNode("child::Hysteresis");
-            this.hysteresis = Double.TryParse(node.InnerXml, out doubleParseResult) ? doubleParseResult : 0.0;
+            this.hysteresis = Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleParseResult) ? doubleParseResult : 0.0;
 
             node = xmlElement.SelectSingleNode("child::IsActive");
             bool boolParseResult;
@@ -186,9 +187,9 @@ namespace RennoVex.SignalAnalysis
             XmlElement hysteresis = context.CreateElement("Hysteresis");
             XmlElement isActive = context.CreateElement("IsActive");
 
-            level.InnerXml = this.level.ToString();
+            level.InnerXml = this.level.ToString("R", CultureInfo.InvariantCulture);
             element.AppendChild(level);
-            hysteresis.InnerXml = this.hysteresis.ToString();
+            hysteresis.InnerXml = this.hysteresis.ToString("R", CultureInfo.InvariantCulture);
             element.AppendChild(hysteresis);
             isActive.InnerXml = this.isActive.ToString();
             element.AppendChild(isActive);

@@ -73,13 +73,17 @@ namespace RennoVex.SignalAnalysis
             double period = 2 * Math.PI;
 
             Signal result = new Signal(this.timeScale, new double[this.timeScale.Count]);
+            double[] phases = new double[this.frequencyScale.Count];
+
+            for ( int f = 0; f < this.frequencyScale.Count; f++ )
+                phases[f] = period * this.random.NextDouble();
 
             for ( int t = 0; t < this.timeScale.Count; t++ )
             {
                 tc = 0;
                 for ( int f = 0; f < this.frequencyScale.Count; f++ )
                 {
-                    tc += Math.Sin(period * this.frequencyScale[f] * this.timeScale[t] + period * this.random.NextDouble());
+                    tc += Math.Sin(period * this.frequencyScale[f] * this.timeScale[t] + phases[f]);
                 }
                 result[t] = tc;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RennoVex.Core;
 
 namespace RennoVex.SignalAnalysis
@@ -171,7 +172,7 @@ namespace RennoVex.SignalAnalysis
         /// <returns>A clone of the object.</returns>
         public IScale Clone()
         {
-            return new ScaleByBounds(this.count, this.startValue, this.endValue, this.isLogarithmic);
+            return new ScaleByBounds(this.count, this.startValue, this.endValue, this.isLogarithmic) { Name = this.name, Unit = this.unit };
         }
 
         /// <summary>
@@ -223,10 +224,10 @@ namespace RennoVex.SignalAnalysis
                                     success &= Int32.TryParse(node.InnerXml, out intResult);
                                     break;
                                 case "StartValue":
-                                    success &= Double.TryParse(node.InnerXml, out doubleResult1);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult1);
                                     break;
                                 case "EndValue":
-                                    success &= Double.TryParse(node.InnerXml, out doubleResult2);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult2);
                                     break;
                                 case "IsLogarithmic":
                                     success &= Boolean.TryParse(node.InnerXml, out boolResult);
@@ -280,11 +281,11 @@ namespace RennoVex.SignalAnalysis
                 xmlElement.SetAttribute("unit", this.unit);
             }
             System.Xml.XmlElement subElement = context.CreateElement("StartValue");
-            subElement.InnerXml = this.startValue.ToString();
+            subElement.InnerXml = this.startValue.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("EndValue");
-            subElement.InnerXml = this.endValue.ToString();
+            subElement.InnerXml = this.endValue.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("Count");
@@ -296,7 +297,7 @@ namespace RennoVex.SignalAnalysis
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("Increment");
-            subElement.InnerXml = this.increment.ToString();
+            subElement.InnerXml = this.increment.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             return xmlElement;

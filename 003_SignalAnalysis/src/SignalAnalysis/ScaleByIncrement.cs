@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RennoVex.Core;
 
 namespace RennoVex.SignalAnalysis
@@ -155,7 +156,7 @@ namespace RennoVex.SignalAnalysis
         /// <returns>A clone of the object.</returns>
         public IScale Clone()
         {
-            return new ScaleByIncrement(this.count, this.increment, this.startValue);
+            return new ScaleByIncrement(this.count, this.increment, this.startValue) { Name = this.name, Unit = this.unit };
         }
 
         /// <summary>
@@ -206,10 +207,10 @@ namespace RennoVex.SignalAnalysis
                                     success &= Int32.TryParse(node.InnerXml, out intResult);
                                     break;
                                 case "StartValue":
-                                    success &= Double.TryParse(node.InnerXml, out doubleResult1);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult1);
                                     break;
                                 case "Increment":
-                                    success &= Double.TryParse(node.InnerXml, out doubleResult2);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult2);
                                     break;
                                 default:
                                     break;
@@ -256,11 +257,11 @@ namespace RennoVex.SignalAnalysis
                 xmlElement.SetAttribute("unit", this.unit);
             }
             System.Xml.XmlElement subElement = context.CreateElement("StartValue");
-            subElement.InnerXml = this.startValue.ToString();
+            subElement.InnerXml = this.startValue.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("EndValue");
-            subElement.InnerXml = this.EndValue.ToString();
+            subElement.InnerXml = this.EndValue.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("Count");
@@ -272,7 +273,7 @@ namespace RennoVex.SignalAnalysis
             xmlElement.AppendChild(subElement);
 
             subElement = context.CreateElement("Increment");
-            subElement.InnerXml = this.increment.ToString();
+            subElement.InnerXml = this.increment.ToString("R", CultureInfo.InvariantCulture);
             xmlElement.AppendChild(subElement);
 
             return xmlElement;

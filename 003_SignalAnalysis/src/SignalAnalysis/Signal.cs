@@ -247,8 +247,8 @@ namespace RennoVex.SignalAnalysis
                 }
             }
             valueDistance = maxValue - minValue;
-            // Shift all values by the minumum value.
-            return (1.0 / valueDistance) * (signal - minValue);
+            // Shift all values by the minumum value; a flat signal becomes all zeros.
+            return (valueDistance > 0 ? 1.0 / valueDistance : 1.0) * (signal - minValue);
         }
 
         /// <summary>

@@ -48,11 +48,11 @@ namespace Noise.Controls {
       else if(type==SymbolType.Circle) {
         RectangleF symbolArea=new RectangleF(centre.X-size/2.0f,centre.Y-size/2.0f,size,size);
         if(fill!=null) graphics.FillEllipse(fill,symbolArea);
-        if(border.Width>0) graphics.DrawEllipse(border,symbolArea);
+        if(border!=null && border.Width>0) graphics.DrawEllipse(border,symbolArea);
       } else if(type==SymbolType.Square) {
         Rectangle symbolArea=new Rectangle((Int32)(centre.X-size/2.0f),(Int32)(centre.Y-size/2.0f),(Int32)size,(Int32)size);
         if(fill!=null) graphics.FillRectangle(fill,symbolArea);
-        if(border.Width>0) graphics.DrawRectangle(border,symbolArea);
+        if(border!=null && border.Width>0) graphics.DrawRectangle(border,symbolArea);
       } else if(type==SymbolType.UpTriangle) {
         PointF[] vertices=new PointF[3];
         Single   radius=size/2.0f;
@@ -64,7 +64,7 @@ namespace Noise.Controls {
         vertices[2].X=centre.X;
         vertices[2].Y=centre.Y-size/2.0f;
         if(fill!=null) graphics.FillPolygon(fill,vertices);
-        if(border.Width>0) graphics.DrawPolygon(border,vertices);
+        if(border!=null && border.Width>0) graphics.DrawPolygon(border,vertices);
       } else if(type==SymbolType.DownTriangle) {
         PointF[] vertices=new PointF[3];
         Single   radius=size/2.0f;
@@ -76,7 +76,7 @@ namespace Noise.Controls {
         vertices[2].X=centre.X;
         vertices[2].Y=centre.Y+size/2.0f;
         if(fill!=null) graphics.FillPolygon(fill,vertices);
-        if(border.Width>0) graphics.DrawPolygon(border,vertices);
+        if(border!=null && border.Width>0) graphics.DrawPolygon(border,vertices);
       }
     }
   }

@@ -126,7 +126,7 @@ namespace Noise.Controls
 				return;
 			}
 
-			if (curves[0].Points.Count < 1)
+			if (curves.TrueForAll(curve => curve.Points.Count < 1))
 			{
 				boundsUndefined = true;
 				return;
@@ -134,11 +134,9 @@ namespace Noise.Controls
 
 			boundsUndefined = false;
 
+			// Bounds of all the curves that take part in autoscaling (NaN when none does):
 			double curveMinX, curveMaxX, curveMinY, curveMaxY;
-			lock (curves[0].Points.SyncRoot)
-			{
-				curves[0].Points.UpdateBounds(out curveMinX, out curveMaxX, out curveMinY, out curveMaxY);
-			}
+			curves.UpdateBounds(out curveMinX, out curveMaxX, out curveMinY, out curveMaxY);
 
 			if (axisX.Autoscaled)
 			{

@@ -63,7 +63,8 @@ namespace Noise.DataAcquisition
 		public byte[] Read(int count)
 		{
 			byte[] buffer = new byte[count];
-			base.Read(buffer, 0, count);
+			for (int read = 0; read < count; )
+				read += base.Read(buffer, read, count - read);
 			return buffer;
 		}
 
@@ -76,7 +77,8 @@ namespace Noise.DataAcquisition
 			if (this.BytesToRead > 0)
 			{
 				byte[] buffer = new byte[this.BytesToRead];
-				base.Read(buffer, 0, this.BytesToRead);
+				for (int read = 0; read < buffer.Length; )
+					read += base.Read(buffer, read, buffer.Length - read);
 				return buffer;
 			}
 			return null;

@@ -173,16 +173,22 @@ namespace Noise.DataAcquisition
 			bool busy = true;
 			string eot = '§' + string.Empty;
 			byte[] endOfTransmission = ConvertToBytes(eot, null);
-			Send(bytes);
-			while (busy)
+			try
 			{
-				Port.Write(endOfTransmission);
-				// Read a byte from the port:
-				byte[] one = Port.Read(1);
-				busy = one[0] != endOfTransmission[0];
-				if (busy) info += encoding.GetString(one);
+				Send(bytes);
+				while (busy)
+				{
+					Port.Write(endOfTransmission);
+					// Read a byte from the port:
+					byte[] one = Port.Read(1);
+					busy = one[0] != endOfTransmission[0];
+					if (busy) info += encoding.GetString(one);
+				}
 			}
-			this.ready.Set();
+			finally
+			{
+				this.ready.Set();
+			}
 			return info;
 		}
 
@@ -196,11 +202,17 @@ namespace Noise.DataAcquisition
 			CheckIfReady();
 			this.ready.Reset();
 			byte[] command = ConvertToBytes(MeasureCommand, new byte[] { averages > 0 ? averages : (byte)1 });
-			Send(command);
-			byte[] bytes = Port.Read(3 * 2);
-			double[] result = ConvertToVoltages(bytes);
-			this.ready.Set();
-			return result;
+			try
+			{
+				Send(command);
+				byte[] bytes = Port.Read(3 * 2);
+				// The unit sums as many readings as asked for here:
+				return ConvertToVoltages(bytes, averages > 0 ? averages : 1);
+			}
+			finally
+			{
+				this.ready.Set();
+			}
 		}
 
 		/// <summary>
@@ -232,8 +244,14 @@ namespace Noise.DataAcquisition
 			CheckContinuousMode();
 			CheckIfReady();
 			this.ready.Reset();
-			Send(ConvertToBytes(command, parameters));
-			this.ready.Set();
+			try
+			{
+				Send(ConvertToBytes(command, parameters));
+			}
+			finally
+			{
+				this.ready.Set();
+			}
 		}
 
 		/// <summary>
@@ -245,8 +263,14 @@ namespace Noise.DataAcquisition
 			CheckContinuousMode();
 			CheckIfReady();
 			this.ready.Reset();
-			Send(ConvertToBytes(command, null));
-			this.ready.Set();
+			try
+			{
+				Send(ConvertToBytes(command, null));
+			}
+			finally
+			{
+				this.ready.Set();
+			}
 		}
 
 		/// <summary>
@@ -286,7 +310,10 @@ namespace Noise.DataAcquisition
 				this.samplingFrequency = null;
 				throw ex;
 			}
-			this.ready.Set();
+			finally
+			{
+				this.ready.Set();
+			}
 		}
 
 		/// <summary>
@@ -321,7 +348,16 @@ namespace Noise.DataAcquisition
 			CheckIfReady();
 			this.ready.Reset();
 			byte[] command = ConvertToBytes(StartSamplingCommand, null);
-			Send(command);
+			try
+			{
+				Send(command);
+			}
+			catch
+			{
+				// Sampling did not start, so nothing will set the object ready again:
+				this.ready.Set();
+				throw;
+			}
 			worker = new BackgroundWorker();
 			worker.WorkerSupportsCancellation = true;
 			worker.DoWork += new DoWorkEventHandler(Sample);
@@ -398,8 +434,9 @@ namespace Noise.DataAcquisition
 		/// Converts the bytes into voltage values.
 		/// </summary>
 		/// <param name="bytes">Raw readings, two bytes per value.</param>
+		/// <param name="number">Number of readings summed in each value.</param>
 		/// <returns>Voltage values.</returns>
-		protected double[] ConvertToVoltages(byte[] bytes)
+		protected double[] ConvertToVoltages(byte[] bytes, int number)
 		{
 			double[] voltages = new double[bytes.Length / 2];
 			int rawValue;
@@ -407,7 +444,7 @@ namespace Noise.DataAcquisition
 			{
 				rawValue = (int)(bytes[2 * i]) << 8;
 				rawValue += (int)(bytes[2 * i + 1]);
-				voltages[i] = (MinVoltage + (this.quantum * rawValue)) / averages.Number;
+				voltages[i] = (MinVoltage + (this.quantum * rawValue)) / number;
 			}
 			return voltages;
 		}
@@ -433,7 +470,7 @@ namespace Noise.DataAcquisition
 					{
 						bytes[j] = readBlocks[i + j];
 					}
-					double[] voltages = ConvertToVoltages(bytes);
+					double[] voltages = ConvertToVoltages(bytes, this.averages.Number);
 					int n = Math.Min(voltages.Length, this.channels.Count);
 
 					// Store the data to the channels:

@@ -143,7 +143,7 @@ namespace Noise.DataAcquisition
 						settings = FTDI.FT_FLOW_CONTROL.FT_FLOW_NONE;
 						break;
 				}
-				status = SetFlowControl(settings, 0, 0);
+				status = SetFlowControl(settings, 0x11, 0x13); // XON and XOFF characters
 				CheckStatus(true);
 			}
 		}
@@ -213,10 +213,6 @@ namespace Noise.DataAcquisition
 				{
 					status = this.GetSerialNumber(ref serialNumber);
 					CheckStatus(true);
-				}
-				else
-				{
-					serialNumber = null;
 				}
 				return serialNumber;
 			}
@@ -482,6 +478,7 @@ namespace Noise.DataAcquisition
 			{
 				byte[] bytes = new byte[n];
 				status = this.Read(bytes, n, ref bytesRead);
+				CheckStatus(true);
 				return bytes;
 			}
 			return null;
