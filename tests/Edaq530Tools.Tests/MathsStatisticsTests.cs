@@ -57,6 +57,7 @@ namespace Edaq530Tools.Tests
 #pragma warning disable 618
             Assert.Equal(new double[] { 0, 0 }, Signal.Normalise(new Signal(new ScaleByIncrement(2, 1.0), new double[] { 3, 3 })).YValues);
 #pragma warning restore 618
+            Assert.Equal(new double[] { 0, 0 }, ScaledSignal.Normalise(new ScaledSignal(new ScaleByIncrement(2, 1.0), new double[] { 3, 3 })).ToArray());
         }
 
         [Fact]

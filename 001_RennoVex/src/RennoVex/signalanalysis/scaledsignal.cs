@@ -261,7 +261,7 @@ namespace RennoVex.SignalAnalysis
 
 			double diff = max - min;
 
-			return (1 / diff) * (scaledSignal - min);
+			return (diff > 0 ? 1 / diff : 1) * (scaledSignal - min);
 		}
 
 		#region Overloaded Operators

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace RennoVex.SignalAnalysis
@@ -133,7 +134,7 @@ namespace RennoVex.SignalAnalysis
 
     public IScale Clone()
     {
-      return new ScaleByBounds(this.count, this.startValue, this.endValue, this.IsLogarithmic);
+      return new ScaleByBounds(this.count, this.startValue, this.endValue, this.IsLogarithmic) { Name = this.name, Unit = this.unit };
     }
 
     public double[] GetValues()
@@ -172,10 +173,10 @@ namespace RennoVex.SignalAnalysis
               success &= int.TryParse(node.InnerXml, out intResult);
               break;
             case "StartValue":
-              success &= double.TryParse(node.InnerXml, out startResult);
+              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out startResult);
               break;
             case "EndValue":
-              success &= double.TryParse(node.InnerXml, out endResult);
+              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out endResult);
               break;
             case "IsLogarithmic":
               success &= bool.TryParse(node.InnerXml, out boolResult);
@@ -222,11 +223,11 @@ namespace RennoVex.SignalAnalysis
 
 
       XmlElement node = context.CreateElement("StartValue");
-      node.InnerXml = startValue.ToString();
+      node.InnerXml = startValue.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
       node = context.CreateElement("EndValue");
-      node.InnerXml = endValue.ToString();
+      node.InnerXml = endValue.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
       node = context.CreateElement("Count");
@@ -238,7 +239,7 @@ namespace RennoVex.SignalAnalysis
       result.AppendChild(node);
 
       node = context.CreateElement("Increment");
-      node.InnerXml = increment.ToString();
+      node.InnerXml = increment.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
 

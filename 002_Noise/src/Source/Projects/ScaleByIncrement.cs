@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace RennoVex.SignalAnalysis
@@ -120,7 +121,7 @@ namespace RennoVex.SignalAnalysis
 
     public IScale Clone()
     {
-      return new ScaleByIncrement(this.count, this.increment, this.startValue);
+      return new ScaleByIncrement(this.count, this.increment, this.startValue) { Name = this.name, Unit = this.unit };
     }
 
     public double[] GetValues()
@@ -158,10 +159,10 @@ namespace RennoVex.SignalAnalysis
               success &= int.TryParse(node.InnerXml, out intResult);
               break;
             case "StartValue":
-              success &= double.TryParse(node.InnerXml, out startResult);
+              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out startResult);
               break;
             case "Increment":
-              success &= double.TryParse(node.InnerXml, out doubleResult);
+              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult);
               break;
           }
 
@@ -201,11 +202,11 @@ namespace RennoVex.SignalAnalysis
 
 
       XmlElement node = context.CreateElement("StartValue");
-      node.InnerXml = startValue.ToString();
+      node.InnerXml = startValue.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
       node = context.CreateElement("EndValue");
-      node.InnerXml = EndValue.ToString();
+      node.InnerXml = EndValue.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
       node = context.CreateElement("Count");
@@ -217,7 +218,7 @@ namespace RennoVex.SignalAnalysis
       result.AppendChild(node);
 
       node = context.CreateElement("Increment");
-      node.InnerXml = increment.ToString();
+      node.InnerXml = increment.ToString("R", CultureInfo.InvariantCulture);
       result.AppendChild(node);
 
       return result;

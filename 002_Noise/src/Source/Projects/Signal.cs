@@ -211,7 +211,7 @@ namespace RennoVex.SignalAnalysis
         if (signal[i] > max) max = signal[i];
       }
       span = max-min;
-      return 1/span * (signal - min);
+      return (span > 0 ? 1/span : 1) * (signal - min);
     }
     #endregion
     #region Operator overloading

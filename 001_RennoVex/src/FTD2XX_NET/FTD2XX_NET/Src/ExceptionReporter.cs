@@ -23,7 +23,7 @@ namespace RennoVex
                 foreach (DictionaryEntry entry in exception.Data)
                 {
                     report += entry.Key.ToString() + ": ";
-                    report += entry.Value.ToString() + Environment.NewLine;
+                    report += entry.Value + Environment.NewLine;
                 }
             }
 
