@@ -74,7 +74,7 @@ namespace GenericMonitor
 			XmlNodeList chNodeList = xmlElement.SelectNodes("child::ChannelSettings");
 			XmlNode node = xmlElement.SelectSingleNode("child::SamplingFrequency");
 			double d;
-			samplingFrequency = double.TryParse(node.InnerXml, out d) ? d : 100.0;
+			samplingFrequency = double.TryParse(node.InnerXml, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : 100.0;
 
 			node = xmlElement.SelectSingleNode("child::RefreshInterval");
 			int ii;
@@ -88,7 +88,7 @@ namespace GenericMonitor
 			}
 
 			node = xmlElement.SelectSingleNode("child::XScale/Title");
-			xScaleTitle = node.InnerXml;
+			xScaleTitle = node.InnerText;
 
 			node = xmlElement.SelectSingleNode("child::XScale/Points");
 			xScalePoints = int.TryParse(node.InnerXml, out ii) ? ii : 100;
@@ -155,7 +155,7 @@ namespace GenericMonitor
 			XmlElement dataBufferSize = context.CreateElement("DataBufferSize");
 
 			samplingFrequency.SetAttribute("unit", "Hz");
-			samplingFrequency.InnerXml = this.samplingFrequency.ToString();
+			samplingFrequency.InnerXml = this.samplingFrequency.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			measurement.AppendChild(samplingFrequency);
 
 			refreshInterval.SetAttribute("unit", "ms");
@@ -167,7 +167,7 @@ namespace GenericMonitor
 				measurement.AppendChild(averages);
 			}
 
-			xScaleTitle.InnerXml = this.xScaleTitle;
+			xScaleTitle.InnerText = this.xScaleTitle;
 			xScale.AppendChild(xScaleTitle);
 
 			xScalePoints.InnerXml = this.xScalePoints.ToString();
