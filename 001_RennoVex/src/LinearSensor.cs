@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using RennoVex.Mathematics;
 
 namespace Noise.DataAcquisition
@@ -71,10 +72,10 @@ namespace Noise.DataAcquisition
       {
         XmlNode node = xmlElement.SelectSingleNode("child::Intercept");
         double d;
-        intercept = double.TryParse(node.InnerXml, out d) ? d : double.NaN;
+        intercept = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : double.NaN;
 
         node = xmlElement.SelectSingleNode("child::Slope");
-        slope = double.TryParse(node.InnerXml, out d) ? d : double.NaN;
+        slope = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : double.NaN;
       }
     }
 
@@ -105,11 +106,11 @@ namespace Noise.DataAcquisition
       rootNode.SetAttribute("type", "Linear");
 
       intcptNode.SetAttribute("unit", unit);
-      intcptNode.InnerXml = intercept.ToString();
+      intcptNode.InnerXml = intercept.ToString(CultureInfo.InvariantCulture);
       rootNode.AppendChild(intcptNode);
 
       slopeNode.SetAttribute("unit", string.IsNullOrEmpty(unit) ? "1/V" : string.Format("({0})/V", unit));
-      slopeNode.InnerXml = slope.ToString();
+      slopeNode.InnerXml = slope.ToString(CultureInfo.InvariantCulture);
       rootNode.AppendChild(slopeNode);
 
       return rootNode;

@@ -47,13 +47,13 @@ namespace Noise.DataAcquisition
       if (xmlElement.HasChildNodes)
       {
         XmlNode node = xmlElement.SelectSingleNode("child::Name");
-        if (node != null) name = node.InnerXml;
+        if (node != null) name = node.InnerText;
 
         node = xmlElement.SelectSingleNode("child::Quantity");
-        if (node != null) quantity = node.InnerXml;
+        if (node != null) quantity = node.InnerText;
 
         node = xmlElement.SelectSingleNode("child::Unit");
-        if (node != null) unit = node.InnerXml;
+        if (node != null) unit = node.InnerText;
       }
     }
 
@@ -137,13 +137,13 @@ namespace Noise.DataAcquisition
       XmlElement quantityNode = context.CreateElement("Quantity");
       XmlElement unitNode = context.CreateElement("Unit");
 
-      nameNode.InnerXml = name;
+      nameNode.InnerText = name;
       rootNode.AppendChild(nameNode);
 
-      quantityNode.InnerXml = quantity;
+      quantityNode.InnerText = quantity;
       rootNode.AppendChild(quantityNode);
 
-      unitNode.InnerXml = unit;
+      unitNode.InnerText = unit;
       rootNode.AppendChild(unitNode);
 
       return rootNode;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -341,6 +342,30 @@ namespace Edaq530Tools.Tests
                 Assert.Equal(4, ((SensorInterfacing)Find<ComboBox>(form, "interfacingComboBoxB").SelectedItem).Id);
                 Assert.False(Find<CheckBox>(form, "activeCheckBoxC").Checked);
                 Assert.True(Find<CheckBox>(form, "activeCheckBoxA").Checked);
+            }
+        }
+
+        // Settings saved where the decimal separator is a comma open where it is a point; names and titles hold & and <.
+        [Fact]
+        public void SettingsSavedUnderOneCultureOpenUnderAnother()
+        {
+            string path = Path.GetTempFileName();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var m = new Measurement { SamplingFrequency = 12.5, XScaleTitle = "t & <x>" };
+                m[0].Name = "A & <B>";
+                m[0].YMax = 2.5;
+                m.Save(path);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                var copy = Measurement.Open(path);
+                Assert.Equal(new object[] { 12.5, "t & <x>", "A & <B>", 2.5 }, new object[] { copy.SamplingFrequency, copy.XScaleTitle, copy[0].Name, copy[0].YMax });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(path);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Noise.DataAcquisition;
 using Xunit;
@@ -53,6 +55,7 @@ namespace Edaq530Tools.Tests
 
         // Linear and Thermistor go through Sensor.Save/Sensor.Open; the others through their own ToXml/FromXml.
         // The photoresistor carries its own 4.7 kΩ divider with the reference at ground.
+        // Saved where the decimal separator is a comma, opened where it is a point; names hold & and <.
         [Theory]
         [InlineData("Linear")]
         [InlineData("Thermistor")]
@@ -69,22 +72,43 @@ namespace Edaq530Tools.Tests
                     sensor = new Photoresistor("LDR", "E", "lux", -0.7, 20, 33e3, 3.3, true, new VoltageDivider(4700, true)); break;
                 default: sensor = new UserSensor("Gauge", "ε", "µm/m"); break;
             }
+            sensor.Name += " & <1>";
 
-            if (sensor is LinearSensor || sensor is Thermistor)
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
             {
-                string path = Path.GetTempFileName();
-                sensor.Save(path);
-                copy = Sensor.Open(path);
-                File.Delete(path);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                if (sensor is LinearSensor || sensor is Thermistor)
+                {
+                    string path = Path.GetTempFileName();
+                    sensor.Save(path);
+                    Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                    copy = Sensor.Open(path);
+                    File.Delete(path);
+                }
+                else
+                {
+                    XmlElement xml = sensor.ToXml(new XmlDocument());
+                    Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                    copy = (Sensor)Activator.CreateInstance(sensor.GetType());
+                    copy.FromXml(xml);
+                }
             }
-            else
+            finally
             {
-                copy = (Sensor)Activator.CreateInstance(sensor.GetType());
-                copy.FromXml(sensor.ToXml(new XmlDocument()));
+                Thread.CurrentThread.CurrentCulture = culture;
             }
 
             Assert.Equal(sensor.Name + sensor.GetLabel(), copy.Name + copy.GetLabel());
             Assert.Equal(sensor.GetValue(1.2), copy.GetValue(1.2), 9);
+        }
+
+        // The unit sets a thermistor's maximum voltage; the sensor dialog works on a clone.
+        [Fact]
+        public void ThermistorCloneConvertsLikeTheOriginal()
+        {
+            var thermistor = new Thermistor("T1") { MaxVoltage = 5.0 };
+            Assert.Equal(thermistor.GetValue(2.0), thermistor.Clone().GetValue(2.0), 9);
         }
 
         [Fact]

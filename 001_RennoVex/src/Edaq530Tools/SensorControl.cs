@@ -154,6 +154,7 @@ namespace Edaq530Tools
 			if (this.sensor == null)
 			{
 				this.RecreateSensor();
+				if (this.sensor == null) return false;
 				this.OnSensorRecreated(new EventArgs());
 				return true;
 			}

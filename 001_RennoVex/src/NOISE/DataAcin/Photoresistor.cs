@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using RennoVex;
@@ -229,15 +230,15 @@ namespace Noise.DataAcquisition
 
             xmlSubelement = context.CreateElement("Exponent");
             xmlElement.SetAttribute("type", type.Name);
-            xmlSubelement.InnerXml = exponent.ToString();
+            xmlSubelement.InnerXml = exponent.ToString(CultureInfo.InvariantCulture);
             xmlElement.AppendChild(xmlSubelement);
 
             xmlSubelement = context.CreateElement("CharacteristicIntensity");
-            xmlSubelement.InnerXml = characteristicIntensity.ToString();
+            xmlSubelement.InnerXml = characteristicIntensity.ToString(CultureInfo.InvariantCulture);
             xmlElement.AppendChild(xmlSubelement);
 
             xmlSubelement = context.CreateElement("CharacteristicResistance");
-            xmlSubelement.InnerXml = characteristicResistance.ToString();
+            xmlSubelement.InnerXml = characteristicResistance.ToString(CultureInfo.InvariantCulture);
             xmlElement.AppendChild(xmlSubelement);
 
             xmlSubelement = context.CreateElement("HasReferenceResistor");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using RennoVex;
 
@@ -115,7 +116,7 @@ namespace Noise.DataAcquisition
             xmlSubelement = context.CreateElement("ReferenceResistance");
             xmlElement.SetAttribute("typeName", type.FullName);
             xmlSubelement.SetAttribute("unit", "Ω");
-            xmlSubelement.InnerXml = referenceResistance.ToString();
+            xmlSubelement.InnerXml = referenceResistance.ToString(CultureInfo.InvariantCulture);
             xmlElement.AppendChild(xmlSubelement);
 
             xmlSubelement = context.CreateElement("ReferenceAtGround");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using RennoVex.Mathematics;
 
@@ -213,7 +214,8 @@ namespace Noise.DataAcquisition
 		/// <returns>A deep copy of the <see cref="Thermistor"/> instance.</returns>
 		public override Sensor Clone()
 		{
-			Sensor result = new Thermistor(this.name, this.quantity, this.unit, this.coefficient, this.referenceResistance, this.probeResistance);
+			Thermistor result = new Thermistor(this.name, this.quantity, this.unit, this.coefficient, this.referenceResistance, this.probeResistance);
+			result.maxVoltage = this.maxVoltage;
 			return result;
 		}
 		/// <summary>
@@ -249,13 +251,13 @@ namespace Noise.DataAcquisition
 			if (xmlElement.HasChildNodes)
 			{
 				node = xmlElement.SelectSingleNode("child::Coefficient");
-				this.coefficient = double.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultCoefficient;
+				this.coefficient = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultCoefficient;
 
 				node = xmlElement.SelectSingleNode("child::Reference/Resistance");
-				this.referenceResistance = double.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultReferenceResistance;
+				this.referenceResistance = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultReferenceResistance;
 
 				node = xmlElement.SelectSingleNode("child::ProbeResistance");
-				this.probeResistance = double.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultProbeResistance;
+				this.probeResistance = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultProbeResistance;
 
 				this.CalculateRInfinity();
 			}
@@ -322,19 +324,19 @@ namespace Noise.DataAcquisition
 
 			result.SetAttribute("type", "Thermistor");
 			coefElement.SetAttribute("unit", "K");
-			coefElement.InnerXml = this.coefficient.ToString();
+			coefElement.InnerXml = this.coefficient.ToString(CultureInfo.InvariantCulture);
 			result.AppendChild(coefElement);
 
 			refTemp.SetAttribute("unit", "K");
-			refTemp.InnerXml = this.referenceTemperature.ToString();
+			refTemp.InnerXml = this.referenceTemperature.ToString(CultureInfo.InvariantCulture);
 			refElement.AppendChild(refTemp);
 			refRes.SetAttribute("unit", "Ω");
-			refRes.InnerXml = this.referenceResistance.ToString();
+			refRes.InnerXml = this.referenceResistance.ToString(CultureInfo.InvariantCulture);
 			refElement.AppendChild(refRes);
 			result.AppendChild(refElement);
 
 			probRes.SetAttribute("unit", "Ω");
-			probRes.InnerXml = this.probeResistance.ToString();
+			probRes.InnerXml = this.probeResistance.ToString(CultureInfo.InvariantCulture);
 			result.AppendChild(probRes);
 			return result;
 		}

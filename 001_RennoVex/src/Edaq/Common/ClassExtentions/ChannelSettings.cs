@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 
 using System.Xml;
 
@@ -108,7 +109,7 @@ namespace Edaq530Tools
 			}
 
 			XmlNode node = xmlElement.SelectSingleNode("child::Name");
-			name = node.InnerXml;
+			name = node.InnerText;
 
 			node = xmlElement.SelectSingleNode("child::IsActive");
 			bool boolValue;
@@ -119,10 +120,10 @@ namespace Edaq530Tools
 
 			node = xmlElement.SelectSingleNode("child::YMin");
 			double doubleValue;
-			yMin = (double.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.0);
+			yMin = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.0);
 
 			node = xmlElement.SelectSingleNode("child::YMax");
-			yMax = (double.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.5);
+			yMax = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.5);
 
 			node = xmlElement.SelectSingleNode("child::Colour");
 			int intValue;
@@ -181,7 +182,7 @@ namespace Edaq530Tools
 			node = xmlElement.SelectSingleNode("child::ObjectLength");
 			if (node != null)
 			{
-				objectLength = (double.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.1);
+				objectLength = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.1);
 			}
 			else
 			{
@@ -211,7 +212,7 @@ namespace Edaq530Tools
 			XmlElement xmlObjLengthEle = context.CreateElement("ObjectLength");
 			XmlElement xmlColourEle = context.CreateElement("Colour");
 
-			xmlNameEle.InnerXml = name;
+			xmlNameEle.InnerText = name;
 			xmlEle.AppendChild(xmlNameEle);
 
 			xmlIsActiveEle.InnerXml = isActive.ToString();
@@ -220,10 +221,10 @@ namespace Edaq530Tools
 			xmlIsAutoscaledEle.InnerXml = isAutoscaled.ToString();
 			xmlEle.AppendChild(xmlIsAutoscaledEle);
 
-			xmlYMinEle.InnerXml = yMin.ToString();
+			xmlYMinEle.InnerXml = yMin.ToString(CultureInfo.InvariantCulture);
 			xmlEle.AppendChild(xmlYMinEle);
 
-			xmlYMaxEle.InnerXml = yMax.ToString();
+			xmlYMaxEle.InnerXml = yMax.ToString(CultureInfo.InvariantCulture);
 			xmlEle.AppendChild(xmlYMaxEle);
 
 			xmlColourEle.InnerXml = colour.ToArgb().ToString();
@@ -246,7 +247,7 @@ namespace Edaq530Tools
 
 			if (levelCrossingDetector != null)
 			{
-				xmlObjLengthEle.InnerXml = objectLength.ToString();
+				xmlObjLengthEle.InnerXml = objectLength.ToString(CultureInfo.InvariantCulture);
 				xmlEle.AppendChild(xmlObjLengthEle);
 
 				xmlEle.AppendChild(levelCrossingDetector.ToXml(context));

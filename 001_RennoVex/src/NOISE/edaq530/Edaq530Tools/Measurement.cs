@@ -1,5 +1,6 @@
 using Noise.DataAcquisition;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using RennoVex;
 namespace Edaq530Tools {
@@ -103,7 +104,7 @@ namespace Edaq530Tools {
             XmlNodeList channelSettings = xmlElement.SelectNodes("child::ChannelSettings");
 
             meas = xmlElement.SelectSingleNode("child::SamplingFrequency");
-            samplingFrequency = double.TryParse(meas.InnerXml, out double result) ? result : 100.0f;
+            samplingFrequency = double.TryParse(meas.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 100.0f;
 
             meas = xmlElement.SelectSingleNode("child::RefreshInterval");
             refreshInterval = int.TryParse(meas.InnerXml, out int result2) ? result2 : 100;
@@ -115,7 +116,7 @@ namespace Edaq530Tools {
             }
 
             meas = xmlElement.SelectSingleNode("child::XScale/Title");
-            xScaleTitle = meas.InnerXml;
+            xScaleTitle = meas.InnerText;
             meas = xmlElement.SelectSingleNode("child::XScale/Points");
 
             xScalePoints = int.TryParse(meas.InnerXml, out int result3) ? result3 : 100;
@@ -182,7 +183,7 @@ namespace Edaq530Tools {
             XmlElement bufferSize = context.CreateElement("DataBufferSize");
 
             frequency.SetAttribute("unit", "Hz");
-            frequency.InnerXml = this.samplingFrequency.ToString();
+            frequency.InnerXml = this.samplingFrequency.ToString(CultureInfo.InvariantCulture);
             settings.AppendChild(frequency);
             refresh.SetAttribute("unit", "ms");
             refresh.InnerXml = this.refreshInterval.ToString();
@@ -191,7 +192,7 @@ namespace Edaq530Tools {
             if (averages != null)
                 settings.AppendChild(averages);
 
-            title.InnerXml = xScaleTitle;
+            title.InnerText = xScaleTitle;
             xScale.AppendChild(title);
             points.InnerXml = xScalePoints.ToString();
             xScale.AppendChild(points);
