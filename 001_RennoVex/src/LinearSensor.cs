@@ -72,10 +72,10 @@ namespace Noise.DataAcquisition
       {
         XmlNode node = xmlElement.SelectSingleNode("child::Intercept");
         double d;
-        intercept = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : double.NaN;
+        intercept = RennoVex.RobustParser.TryParse(node.InnerXml, out d) ? d : double.NaN;
 
         node = xmlElement.SelectSingleNode("child::Slope");
-        slope = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : double.NaN;
+        slope = RennoVex.RobustParser.TryParse(node.InnerXml, out d) ? d : double.NaN;
       }
     }
 

@@ -251,13 +251,13 @@ namespace Noise.DataAcquisition
 			if (xmlElement.HasChildNodes)
 			{
 				node = xmlElement.SelectSingleNode("child::Coefficient");
-				this.coefficient = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultCoefficient;
+				this.coefficient = RennoVex.RobustParser.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultCoefficient;
 
 				node = xmlElement.SelectSingleNode("child::Reference/Resistance");
-				this.referenceResistance = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultReferenceResistance;
+				this.referenceResistance = RennoVex.RobustParser.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultReferenceResistance;
 
 				node = xmlElement.SelectSingleNode("child::ProbeResistance");
-				this.probeResistance = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : Thermistor.DefaultProbeResistance;
+				this.probeResistance = RennoVex.RobustParser.TryParse(node.InnerXml, out result) ? result : Thermistor.DefaultProbeResistance;
 
 				this.CalculateRInfinity();
 			}

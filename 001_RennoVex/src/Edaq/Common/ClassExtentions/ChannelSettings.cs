@@ -120,10 +120,10 @@ namespace Edaq530Tools
 
 			node = xmlElement.SelectSingleNode("child::YMin");
 			double doubleValue;
-			yMin = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.0);
+			yMin = (RobustParser.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.0);
 
 			node = xmlElement.SelectSingleNode("child::YMax");
-			yMax = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.5);
+			yMax = (RobustParser.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.5);
 
 			node = xmlElement.SelectSingleNode("child::Colour");
 			int intValue;
@@ -182,7 +182,7 @@ namespace Edaq530Tools
 			node = xmlElement.SelectSingleNode("child::ObjectLength");
 			if (node != null)
 			{
-				objectLength = (double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue) ? doubleValue : 0.1);
+				objectLength = (RobustParser.TryParse(node.InnerXml, out doubleValue) ? doubleValue : 0.1);
 			}
 			else
 			{

@@ -104,7 +104,7 @@ namespace Edaq530Tools {
             XmlNodeList channelSettings = xmlElement.SelectNodes("child::ChannelSettings");
 
             meas = xmlElement.SelectSingleNode("child::SamplingFrequency");
-            samplingFrequency = double.TryParse(meas.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) ? result : 100.0f;
+            samplingFrequency = RobustParser.TryParse(meas.InnerXml, out double result) ? result : 100.0f;
 
             meas = xmlElement.SelectSingleNode("child::RefreshInterval");
             refreshInterval = int.TryParse(meas.InnerXml, out int result2) ? result2 : 100;
