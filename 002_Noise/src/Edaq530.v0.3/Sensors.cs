@@ -353,7 +353,8 @@ namespace Noise.DataAcquisition
 		public override Sensor Clone ( )
 		{
 
-			Sensor thermistor = new Thermistor ( name, quantity, unit, coefficient, referenceResistance, probeResistance );
+			Thermistor thermistor = new Thermistor ( name, quantity, unit, coefficient, referenceResistance, probeResistance );
+			thermistor.maxVoltage = maxVoltage;
 
 			return thermistor;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Xml;
 using RennoVex.Core;
@@ -165,10 +166,10 @@ namespace RennoVex.SignalAnalysis
       double result;
 
 
-      level = double.TryParse(node.InnerXml, out result) ? result : 1;
+      level = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 1;
 
       node = xmlElement.SelectSingleNode("child::Hysteresis");
-      hysteresis = double.TryParse(node.InnerXml, out result) ? result : 0;
+      hysteresis = double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
 
       node = xmlElement.SelectSingleNode("child::IsActive");
       isActive = bool.TryParse(node.InnerXml, out bool boolResult) ? boolResult : true;
@@ -182,9 +183,9 @@ namespace RennoVex.SignalAnalysis
       XmlElement isActiveNode = context.CreateElement("IsActive");
 
 
-      node.InnerXml = level.ToString();
+      node.InnerXml = level.ToString(CultureInfo.InvariantCulture);
       result.AppendChild(node);
-      hysNode.InnerXml = hysteresis.ToString();
+      hysNode.InnerXml = hysteresis.ToString(CultureInfo.InvariantCulture);
       result.AppendChild(hysNode);
       isActiveNode.InnerXml = isActive.ToString();
       result.AppendChild(isActiveNode);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Drawing;
 using System.Xml;
 using RennoVex.Core;
@@ -182,11 +183,11 @@ namespace GenericMonitor
             // YMin
             selected = xmlElement.SelectSingleNode("child::YMin");
             double testDouble;
-            yMin = double.TryParse(selected.InnerXml, out testDouble) ? testDouble : 0.0;
+            yMin = double.TryParse(selected.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out testDouble) ? testDouble : 0.0;
 
             // YMax
             selected = xmlElement.SelectSingleNode("child::YMax");
-            yMax = double.TryParse(selected.InnerXml, out testDouble) ? testDouble : 0.5;
+            yMax = double.TryParse(selected.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out testDouble) ? testDouble : 0.5;
 
             // Colour
             selected = xmlElement.SelectSingleNode("child::Colour");
@@ -232,7 +233,7 @@ namespace GenericMonitor
             selected = xmlElement.SelectSingleNode("child::ObjectLength");
             if (selected != null)
             {
-                objectLength = double.TryParse(selected.InnerXml, out testDouble) ? testDouble : 0.1;
+                objectLength = double.TryParse(selected.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out testDouble) ? testDouble : 0.1;
             }
             else
             {
@@ -273,9 +274,9 @@ namespace GenericMonitor
             element.AppendChild(isActiveElement);
             isAutoscaledElement.InnerXml = isAutoscaled.ToString();
             element.AppendChild(isAutoscaledElement);
-            yMinElement.InnerXml = yMin.ToString();
+            yMinElement.InnerXml = yMin.ToString(CultureInfo.InvariantCulture);
             element.AppendChild(yMinElement);
-            yMaxElement.InnerXml = yMax.ToString();
+            yMaxElement.InnerXml = yMax.ToString(CultureInfo.InvariantCulture);
             element.AppendChild(yMaxElement);            
             colourElement.InnerXml = colour.ToArgb().ToString();
             colourElement.SetAttribute("description", colour.ToString().Replace("Color", "Colour"));
@@ -289,7 +290,7 @@ namespace GenericMonitor
 
             if (levelCrossingDetector != null)
             {
-                objectLengthElement.InnerXml = objectLength.ToString();
+                objectLengthElement.InnerXml = objectLength.ToString(CultureInfo.InvariantCulture);
                 element.AppendChild(objectLengthElement);
                 element.AppendChild(levelCrossingDetector.ToXml(context));
             }
