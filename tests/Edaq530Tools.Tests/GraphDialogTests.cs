@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using RennoVex.Controls;
 using Xunit;
@@ -35,6 +36,52 @@ namespace Edaq530Tools.Tests
                 ProgramTests.Find<Button>(form, "discardChangesButton").PerformClick();
                 Assert.Equal("g", graph.AxisY.NumberFormat);
                 Assert.Equal(before, Picture(graph));
+            }
+        }
+
+        [Fact] // L1: a minimum typed into the axis editor reaches the axis when Enter is pressed, before the box loses focus
+        public void AxisEditorEnterWritesTypedMinimum()
+        {
+            var graph = GraphTests.NewGraph();
+            using (var form = new AxisEditorForm { ParentGraph = graph, Axis = graph.AxisY })
+            {
+                form.Show();
+                ProgramTests.Find<CheckBox>(form, "autoscaleCheckBox").Checked = false;
+                var minimum = ProgramTests.Find<TextBox>(form, "minimumTextBox");
+                minimum.Text = "2";
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(minimum, new object[] { new KeyPressEventArgs('\r') });
+                Assert.Equal(2, graph.AxisY.Minimum);
+            }
+        }
+
+        [Fact] // L2: picking a curve without a symbol after one with a symbol, or no curve, leaves the earlier curves as they were;
+               // ReadValueChanges shows a width set on the curve from outside
+        public void CurveEditorLeavesCurvesItNoLongerEdits()
+        {
+            var graph = GraphTests.NewGraph();
+            var marks = new Curve { Label = "Marks", Symbol = Symbol.Circle };
+            marks.Symbol.Border.Color = Color.Red;
+            marks.Points.Add(5, 5);
+            graph.Curves.Add(marks);
+            using (var form = new CurveEditorForm { ParentGraph = graph, CurveList = graph.Curves })
+            {
+                form.Show();
+                var selector = ProgramTests.Find<ComboBox>(form, "curveSelectorComboBox");
+                selector.SelectedIndex = 1;
+                selector.SelectedIndex = 0;
+                form.ValidateChildren();
+                Assert.Equal(Color.Red, marks.Symbol.Border.Color);
+
+                var editor = ProgramTests.Find<CurveEditorControl>(form, "curveControl");
+                editor.Curve = null;
+                ProgramTests.Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value = 6;
+                form.ValidateChildren();
+                Assert.Equal(2, graph.Curves[0].Line.Width);
+
+                editor.Curve = marks;
+                marks.Line.Width = 5;
+                editor.ReadValueChanges();
+                Assert.Equal(5, ProgramTests.Find<NumericUpDown>(form, "lineWidthNumericUpDown").Value);
             }
         }
 

@@ -133,15 +133,39 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Theory] // points at x = 0..5: the range keeps one point on each side of it, the last one included
+        [Theory] // points at x = 0..5: the range keeps one point on each side of it, the last one included, both when no point lies inside
         [InlineData(1.5, 3.5, new[] { 1.0, 2, 3, 4 })]
         [InlineData(1.5, 4.5, new[] { 1.0, 2, 3, 4, 5 })]
+        [InlineData(1.2, 1.8, new[] { 1.0, 2 })]
         public void PointsInRangeKeepTheNeighbourOnEachSide(double minimum, double maximum, double[] expected)
         {
             var points = new SlimDataPointList(6);
             for (int i = 0; i <= 5; i++)
                 points.Add(i, 10 * i);
             Assert.Equal(expected, points.GetPointsInRange(minimum, maximum).Select(p => p.X));
+        }
+
+        [Fact] // a point found and removed by value among points of the same x
+        public void RemoveFindsPointAmongSameX()
+        {
+            var points = new SlimDataPointList(3);
+            points.Add(1, 10);
+            points.Add(1, 20);
+            points.Add(2, 30);
+            Assert.True(points.Remove(new RennoVex.Point<double>(1, 20)));
+            Assert.Equal(new[] { 10.0, 30 }, points.Select(p => p.Y));
+        }
+
+        [Fact] // a graph whose first curve is empty still draws the others: the red curve at data point (5,5)
+        public void GraphDrawsWhenFirstCurveIsEmpty()
+        {
+            var graph = NewGraph();
+            graph.Curves.Insert(0, new Curve());
+            using (var image = Draw(graph))
+            {
+                var p = graph.ToScreen(5, 5);
+                Assert.True(HasRed(image, new Rectangle(p.X - 2, p.Y - 2, 5, 5)));
+            }
         }
 
         [Fact] // an empty first curve and a curve left out of autoscaling give no bounds: those of the middle curve

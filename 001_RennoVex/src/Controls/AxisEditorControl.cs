@@ -200,6 +200,11 @@ namespace RennoVex.Controls
 					SetNumberFormat(numberFormatTextBox.Text);
 				}
 
+				if (sender is Control)
+				{
+					(sender as Control).WriteBindings();
+				}
+
 				OnUpdated(new EventArgs());
 				return;
 			}

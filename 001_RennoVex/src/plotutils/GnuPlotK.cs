@@ -214,7 +214,7 @@ namespace RennoVex.GnuPlot
 
             bool first = true;
             for (int i = 0; i < curveList.Count; i++)
-                if (curveList[i].Visible && curveList[i] != null && curveList[i].Points != null && curveList[i].Points.Count >= 1)
+                if (curveList[i] != null && curveList[i].Visible && curveList[i].Points != null && curveList[i].Points.Count >= 1)
                 {
                     WritePlot(curveList[i], first);
                     first = false;
@@ -225,7 +225,7 @@ namespace RennoVex.GnuPlot
             DataPoint point;
 
             for (int i = 0; i < curveList.Count; i++)
-                if (curveList[i].Visible && curveList[i] != null && curveList[i].Points != null && curveList[i].Points.Count >= 1)
+                if (curveList[i] != null && curveList[i].Visible && curveList[i].Points != null && curveList[i].Points.Count >= 1)
                 {
                     isPoint = curveList[i].ErrorBar != null;
 

@@ -132,6 +132,8 @@ namespace RennoVex.Controls
                     }
                     else if (this.assumeXMonotonicity)
                     {
+                        if (firstInRange && i > 0)
+                            result.Add(new Point<double>(this.x[i - 1], this.y[i - 1]));
                         result.Add(new Point<double>(this.x[i], this.y[i]));
                         return result;
                     }
@@ -264,9 +266,9 @@ namespace RennoVex.Controls
         {
             int result = Array.IndexOf(this.x, item.X, 0, this.count);
 
+            while (result >= 0 && this.y[result] != item.Y)
+                result = Array.IndexOf(this.x, item.X, result + 1, this.count - result - 1);
             if (result < 0)
-                return -1;
-            if (this.y[result] != item.Y)
                 return -1;
 
             return result;

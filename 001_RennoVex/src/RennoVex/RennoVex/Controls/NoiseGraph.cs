@@ -978,7 +978,7 @@ namespace RennoVex.Controls {
         boundsUndefined = true;
         return;
       }
-      if (curves[0].Points.Count < 1) {
+      if (curves.TrueForAll(curve => curve.Points.Count < 1)) {
         boundsUndefined = true;
         return;
       }

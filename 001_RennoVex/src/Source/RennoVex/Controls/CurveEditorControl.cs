@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -55,7 +56,7 @@ namespace RennoVex.Controls
 				SetLineDataBindings();
 				SetFrameBoxText();
 				ReadSymbolProperties();
-				if (curve == null)
+				if (curve == null || curve.Symbol == null)
 				{ ClearSymbolDataBindings(); }
 				else
 				{ SetSymbolDataBindings(); }
@@ -69,7 +70,7 @@ namespace RennoVex.Controls
 		public void ReadValueChanges()
 		{
 			ReadSymbolProperties();
-			foreach (Control control in Controls)
+			foreach (Control control in GetAllControls(this))
 			{
 				if (control.DataBindings.Count > 0)
 				{
@@ -80,18 +81,36 @@ namespace RennoVex.Controls
 
 		protected void ClearDataBindings()
 		{
-			foreach (Control control in Controls)
+			foreach (Control control in GetAllControls(this))
 			{
-				control.DataBindings.Clear();
+				ClearDataBindings(control);
+			}
+		}
+
+		protected static void ClearDataBindings(Control control)
+		{
+			// Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
+			foreach (Binding binding in control.DataBindings)
+			{ binding.DataSourceUpdateMode = DataSourceUpdateMode.Never; }
+			control.DataBindings.Clear();
+		}
+
+		protected static IEnumerable<Control> GetAllControls(Control parent)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				yield return control;
+				foreach (Control child in GetAllControls(control))
+				{ yield return child; }
 			}
 		}
 
 		protected void ClearSymbolDataBindings()
 		{
-			symbolSizeNumericUpDown.DataBindings.Clear();
-			symbolBorderComboBox.DataBindings.Clear();
-			symbolBorderWidthNumericUpDown.DataBindings.Clear();
-			symbolBorderColourPickerControl.DataBindings.Clear();
+			ClearDataBindings(symbolSizeNumericUpDown);
+			ClearDataBindings(symbolBorderComboBox);
+			ClearDataBindings(symbolBorderWidthNumericUpDown);
+			ClearDataBindings(symbolBorderColourPickerControl);
 		}
 
 		protected void HandleCheckedChangedEvents(Object sender, EventArgs e)
@@ -259,7 +278,10 @@ namespace RennoVex.Controls
 		protected void SetLineDataBindings()
 		{
 			if (curve == null)
-			{ return; }
+			{
+				ClearDataBindings();
+				return;
+			}
 			labelTextBox.SetDataBinding("Text", curve, "Label");
 			lineTypeComboBox.SetDataBinding("SelectedItem", curve.Line, "DashStyle");
 			lineColourPickerControl.SetDataBinding("Colour", curve.Line, "Color");
