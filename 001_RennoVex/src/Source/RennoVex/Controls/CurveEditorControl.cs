@@ -83,16 +83,8 @@ namespace RennoVex.Controls
 		{
 			foreach (Control control in GetAllControls(this))
 			{
-				ClearDataBindings(control);
+				control.ReleaseDataBindings();
 			}
-		}
-
-		protected static void ClearDataBindings(Control control)
-		{
-			// Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
-			foreach (Binding binding in control.DataBindings)
-			{ binding.DataSourceUpdateMode = DataSourceUpdateMode.Never; }
-			control.DataBindings.Clear();
 		}
 
 		protected static IEnumerable<Control> GetAllControls(Control parent)
@@ -107,10 +99,10 @@ namespace RennoVex.Controls
 
 		protected void ClearSymbolDataBindings()
 		{
-			ClearDataBindings(symbolSizeNumericUpDown);
-			ClearDataBindings(symbolBorderComboBox);
-			ClearDataBindings(symbolBorderWidthNumericUpDown);
-			ClearDataBindings(symbolBorderColourPickerControl);
+			symbolSizeNumericUpDown.ReleaseDataBindings();
+			symbolBorderComboBox.ReleaseDataBindings();
+			symbolBorderWidthNumericUpDown.ReleaseDataBindings();
+			symbolBorderColourPickerControl.ReleaseDataBindings();
 		}
 
 		protected void HandleCheckedChangedEvents(Object sender, EventArgs e)

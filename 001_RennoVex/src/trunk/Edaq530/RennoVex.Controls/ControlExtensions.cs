@@ -30,13 +30,21 @@ namespace RennoVex.Controls
         /// </summary>
         public static void SetDataBinding(this Control control, string propertyName, object dataSource, string dataMember, string formatString)
         {
+            control.ReleaseDataBindings();
+            control.DataBindings.Add(propertyName, dataSource, dataMember, true, DataSourceUpdateMode.OnValidation, null, formatString);
+        }
+
+        /// <summary>
+        /// Clears the control's bindings.
+        /// </summary>
+        public static void ReleaseDataBindings(this Control control)
+        {
             // Mono leaves a cleared binding hooked to the control's validation: let it write nothing more.
             foreach (Binding binding in control.DataBindings)
             {
                 binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
             }
             control.DataBindings.Clear();
-            control.DataBindings.Add(propertyName, dataSource, dataMember, true, DataSourceUpdateMode.OnValidation, null, formatString);
         }
 
         /// <summary>
