@@ -196,13 +196,20 @@ namespace Noise.DataAcquisition
       ready.Reset();
 
       var meCmd = ConvertToBytes(MeasureCommand, new byte[] { averages > 0 ? averages : (byte)1 });
+      double[] vltages;
 
-      Send(meCmd);
+      try
+      {
+        Send(meCmd);
 
-      var rdBytes = Port.Read(6);
-      var vltages = ConvertToVoltages(rdBytes);
+        var rdBytes = Port.Read(6);
+        vltages = ConvertToVoltages(rdBytes, meCmd[meCmd.Length - 1]);
+      }
+      finally
+      {
+        ready.Set();
+      }
 
-      ready.Set();
       return vltages;
     }
 
@@ -239,9 +246,9 @@ namespace Noise.DataAcquisition
       ready.Reset();
 
       var cmdBytes = ConvertToBytes(command, parameters);
-      Send(cmdBytes);
 
-      ready.Set();
+      try { Send(cmdBytes); }
+      finally { ready.Set(); }
     }
 
     /// <summary>
@@ -255,9 +262,9 @@ namespace Noise.DataAcquisition
       ready.Reset();
 
       var cmdBytes = ConvertToBytes(command, null);
-      Send(cmdBytes);
 
-      ready.Set();
+      try { Send(cmdBytes); }
+      finally { ready.Set(); }
     }
     
     /// <summary>
@@ -303,8 +310,10 @@ namespace Noise.DataAcquisition
         this.samplingFrequency = null;
         throw ex;
       }
-
-      ready.Set();
+      finally
+      {
+        ready.Set();
+      }
     }
     
     /// <summary>
@@ -319,44 +328,49 @@ namespace Noise.DataAcquisition
       CheckIfReady();
       ready.Reset();
 
-      // we will set the selector and pod modeparameters at once
-      var intfcng = new byte[3];
-
-      // set selector mode on port 0
-      intfcng[0] = interfacing[0].Id == 2 ? (byte)2 : (byte)0;
-      // set pod mode on port 1
-      intfcng[1] = interfacing[1].Id > 1 ? (byte)1 : (byte)0;
-      // port 2 cannot be configured
-      intfcng[2] = 0;
-
-      // send it the sensor data to the unit
-      var scmCmd = ConvertToBytes("@C", intfcng);
-      Send(scmCmd);
-
-      // set the measurement mode
-      scmCmd = ConvertToBytes("@E", 
-        new byte[] { interfacing[0].Id == 2 ? (byte)2 : (byte)0 });
-      Send(scmCmd);
-
-      // calculate the pull up configuration
-      int pullup = 
-        // set pullup for port A
-        (interfacing[0].Id == 1 ? 0x0 : 0x1) +
-        // set pullup for port B
-        (interfacing[1].Id == 1 ? 0x0 : 0x2) +
-        // set pullup for port C
-        (interfacing[2].Id == 1 ? 0x0 : 0x4);
-
-      if (interfacing[1].Id == 3)
+      try
       {
-        pullup = (pullup & 0xfb) | 8; // clear bit 2 and set bit 3
+        // we will set the selector and pod modeparameters at once
+        var intfcng = new byte[3];
+
+        // set selector mode on port 0
+        intfcng[0] = interfacing[0].Id == 2 ? (byte)2 : (byte)0;
+        // set pod mode on port 1
+        intfcng[1] = interfacing[1].Id > 1 ? (byte)1 : (byte)0;
+        // port 2 cannot be configured
+        intfcng[2] = 0;
+
+        // send it the sensor data to the unit
+        var scmCmd = ConvertToBytes("@C", intfcng);
+        Send(scmCmd);
+
+        // set the measurement mode
+        scmCmd = ConvertToBytes("@E", 
+          new byte[] { interfacing[0].Id == 2 ? (byte)2 : (byte)0 });
+        Send(scmCmd);
+
+        // calculate the pull up configuration
+        int pullup = 
+          // set pullup for port A
+          (interfacing[0].Id == 1 ? 0x0 : 0x1) +
+          // set pullup for port B
+          (interfacing[1].Id == 1 ? 0x0 : 0x2) +
+          // set pullup for port C
+          (interfacing[2].Id == 1 ? 0x0 : 0x4);
+
+        if (interfacing[1].Id == 3)
+        {
+          pullup = (pullup & 0xfb) | 8; // clear bit 2 and set bit 3
+        }
+
+        // write pull up configuration to unit
+        scmCmd = ConvertToBytes("@P", new byte[] { (byte)pullup });
+        Send(scmCmd);
       }
-
-      // write pull up configuration to unit
-      scmCmd = ConvertToBytes("@P", new byte[] { (byte)pullup });
-      Send(scmCmd);
-
-      ready.Set();
+      finally
+      {
+        ready.Set();
+      }
     }
     
     /// <summary>
@@ -392,7 +406,9 @@ namespace Noise.DataAcquisition
       CheckIfReady();
       ready.Reset();
       var stCmd = ConvertToBytes(StartSamplingCommand, null);
-      Send(stCmd);
+
+      try { Send(stCmd); }
+      catch { ready.Set(); throw; }
 
       worker = new BackgroundWorker();
       worker.WorkerSupportsCancellation = true;
@@ -474,8 +490,9 @@ namespace Noise.DataAcquisition
     /// Consecutive bytes of high, low, high, low...
     /// One sample from 3 channels is represented by six bytes.
     /// </param>
+    /// <param name="number">The number of conversions the unit summed into each value.</param>
     /// <returns>Array of numbers half the size of bytes</returns>
-    protected double[] ConvertToVoltages(byte[] bytes)
+    protected double[] ConvertToVoltages(byte[] bytes, int number)
     {
       double[] voltages = new double[bytes.Length / 2];
 
@@ -484,7 +501,7 @@ namespace Noise.DataAcquisition
         int value = bytes[2 * i] << 8;
         value += bytes[2 * i + 1];
 
-        voltages[i] = (type.MinVoltage + quantum * value) / averages.Number;
+        voltages[i] = type.MinVoltage + quantum * value / number;
       }
 
       return voltages;
@@ -519,7 +536,7 @@ namespace Noise.DataAcquisition
           for (int j = 0; j < blocks.Length; j++)
             blocks[j] = readBlocks[i + j];
 
-          var values = ConvertToVoltages(blocks);
+          var values = ConvertToVoltages(blocks, averages.Number);
 
           int channelCount = Math.Min(values.Length, channels.Count);
 

@@ -154,7 +154,7 @@ namespace Noise.DataAcquisition
             break;
         }
 
-        status = SetFlowControl(mode, 0, 0);
+        status = SetFlowControl(mode, 0x11, 0x13);   // XON (DC1), XOFF (DC3)
         CheckStatus(true);
       }
     }
@@ -220,7 +220,7 @@ namespace Noise.DataAcquisition
           status = GetSerialNumber(ref serialNumber);
           CheckStatus(true);
         }
-        else serialNumber = null;
+        else return null;
         return serialNumber;
       }
       set { serialNumber = value; }
@@ -442,6 +442,10 @@ namespace Noise.DataAcquisition
       {
         bytes = new byte[readBytes];
         status = Read(bytes, readBytes, ref bytesReturned);
+        CheckStatus(true);
+
+        if (bytesReturned < readBytes)
+          Array.Resize(ref bytes, (int)bytesReturned);
         return bytes;
       }
       else return null;

@@ -191,8 +191,8 @@ namespace FTD2XX_NET
           reload = (ushort)(65536 - Math.Min(65535, Math.Max(1, ticks)));
           break;
         case 'M':
-          // the scans it averages are all taken now, so their mean is one scan
-          foreach (var sum in GetSums(clock.Elapsed.TotalSeconds)) Enqueue(sum);
+          // the sums of n conversions of each input, all taken now
+          foreach (var sum in GetSums(clock.Elapsed.TotalSeconds)) Enqueue(sum / (1 << averagesCode) * Math.Max(1, (int)parameters[0]));
           break;
         case 'S':
           streamStart = clock.Elapsed.TotalSeconds;

@@ -61,6 +61,60 @@ namespace Edaq530Tools.Tests
             }
         }
 
+        /// <summary>
+        /// The unit's port, where one read (FailingRead = 1: the next) takes its bytes and then fails, as on a glitch of the link.
+        /// </summary>
+        class GlitchingFtdi : Ftdi, ISerialPort
+        {
+            public int FailingRead;
+
+            public new byte[] Read(int count)
+            {
+                var bytes = base.Read(count);
+                if (--FailingRead == 0)
+                    throw new IOException("Could not read the specified number of bytes.");
+                return bytes;
+            }
+        }
+
+        [Fact]
+        public void AFailedReadLeavesTheUnitReadyForTheNextCommand()
+        {
+            var port = new GlitchingFtdi();
+            port.Open();
+            port.Initialise();
+            try
+            {
+                var device = new Edaq530(port);
+
+                // the echo of the last byte of @f, then the values of @M 1
+                port.FailingRead = 5;
+                Assert.Throws<IOException>(() => device.SetSamplingFrequency(100, Averages.FromCode(0)));
+                port.FailingRead = 4;
+                Assert.Throws<IOException>(() => device.Measure(1));
+
+                // channel C is a steady 1 V: conversion 1241 of 4096 over 3.3 V
+                Assert.Equal(1241 * 3.3 / 4096, device.Measure(1)[2], 1e-9);
+            }
+            finally
+            {
+                port.Close();
+            }
+        }
+
+        [Fact]
+        public void AMeasurementOfOneConversionIsNotDividedByTheSamplingAverages()
+        {
+            using (var form = new MainForm())
+            {
+                form.Connect();
+                // sampling sums four conversions into each value, a measurement of one conversion one
+                form.Device.SetSamplingFrequency(100, Averages.FromCode(2));
+
+                Assert.Equal(1241 * 3.3 / 4096, form.Device.Measure(1)[2], 1e-9);
+            }
+        }
+
         [Fact]
         public void SamplingFollowsTheInputAtTheSetRateUntilStopped()
         {
@@ -92,6 +146,54 @@ namespace Edaq530Tools.Tests
                 Assert.Equal(count, a.Count);
             }
         }
+
+        [Fact]
+        public void APlotCopiedWhileItIsUpdatedIsOneRunOfPoints()
+        {
+            using (var form = new MainForm())
+            {
+                form.Show();
+                form.Connect();
+                Type(form, "samplingFrequencyControl", "500");
+                Type(form, "refreshIntervalControl", "10");
+                Type(form, "xScalePointsControl", "500");
+                form.StartSampling();
+                for (int wait = 0; wait < 100 && form.Channels[0].Count < 600; wait++)
+                    Pump(50);
+
+                // each copy: the times of one window of the plot, one sampling interval apart
+                for (int n = 0; n < 20; n++)
+                {
+                    Pump(20);
+                    form.Plotters[0].CopyToClipBoard();
+                    var times = Clipboard.GetText().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)
+                        .Skip(2).Select(row => double.Parse(row.Split('\t')[0])).ToArray();
+                    Assert.Equal(500, times.Length);
+                    for (int i = 1; i < times.Length; i++)
+                        Assert.Equal(form.Channels[0].TimeIncrement, times[i] - times[i - 1], 1e-9);
+                }
+                form.StopSampling();
+            }
+        }
+
+        [Fact]
+        public void APlotWhoseWindowIsClosedWhilePlottingPlotsNoMore()
+        {
+            var channel = new Channel(new ChannelInfo("A"), 100, 0.01);
+            channel.Add(1.0);
+            var plotter = new DataPlotter { Channel = channel };
+            var window = new Form();
+            window.Controls.Add(plotter);
+            window.Show();
+            plotter.Start(10);
+            Pump(100);
+
+            window.Close();
+            plotter.Curves[0].Points.SetItems(null, 0, 0);
+            Thread.Sleep(300);
+            Assert.Equal(0, plotter.Curves[0].Points.Count);
+        }
+
         /// <summary>
         /// The control of the given name in the window.
         /// </summary>
@@ -209,6 +311,18 @@ namespace Edaq530Tools.Tests
         }
 
         [Fact]
+        public void TextThatIsNoNumberLeavesTheSettingAsItWas()
+        {
+            using (var form = new MainForm())
+            {
+                Type(form, "samplingFrequencyControl", "50");
+                Type(form, "samplingFrequencyControl", "fifty");
+
+                Assert.Equal(new[] { 50.0, 50.0 }, new[] { Find<NumericControl>(form, "samplingFrequencyControl").Value, form.Measurement.SamplingFrequency });
+            }
+        }
+
+        [Fact]
         public void ChannelDisplaySettingsApplyToThePlots()
         {
             using (var form = Sample(f =>
@@ -258,6 +372,18 @@ namespace Edaq530Tools.Tests
                     Assert.Equal(0.5, down[i].X - up[i].X, 0.02);
                 Assert.True(form.Plotters[0].Curves[1].Visible && form.Plotters[0].Curves[2].Visible);
             }
+        }
+
+        [Fact]
+        public void ValuesThatLandOnTheHysteresisBoundsStillCross()
+        {
+            // level 1 V, hysteresis 0.5 V: the rise passes 1.5 V and the fall 0.5 V at a sample
+            var detector = new LevelCrossingDetector(1, 0.5);
+            LevelCrossing crossing;
+            var found = new[] { 0, 1.5, 2, 0.5, 0 }
+                .Select((u, t) => detector.Test(t, u, out crossing) ? crossing.Direction : (LevelCrossingDirection?)null);
+
+            Assert.Equal(new LevelCrossingDirection?[] { null, null, LevelCrossingDirection.Up, null, LevelCrossingDirection.Down }, found);
         }
 
         [Fact]

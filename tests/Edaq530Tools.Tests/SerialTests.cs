@@ -43,6 +43,14 @@ namespace Edaq530Tools.Tests
             Assert.Equal(new[] { "EDAQ530C" }, Ftdi.GetDescriptions());
         }
 
+        [Fact]
+        public void FtdiOpensOnlyTheUnitOfItsSerialNumber()
+        {
+            var port = new Ftdi("EDQ530C2");
+            Assert.Null(port.SerialNumber);
+            Assert.Throws<IOException>(() => port.Open());
+        }
+
         /// <summary>
         /// Runs the test on two ClassicSerialPorts at the ends of a pseudo-terminal pair made by socat
         /// (which must be installed: without it the test fails).

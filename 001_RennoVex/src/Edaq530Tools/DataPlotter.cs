@@ -384,7 +384,9 @@ namespace Edaq530Tools
 
             #endregion
 
-            // output data points
+            // output data points, while the timer thread cannot replace them
+            lock (data.Points.SyncRoot) lock (level1.Points.SyncRoot) lock (level2.Points.SyncRoot)
+            lock (upCrossings.Points.SyncRoot) lock (downCrossings.Points.SyncRoot)
             for (int i = 0; i < data.Points.Count; i++)
             {
 
@@ -501,6 +503,8 @@ namespace Edaq530Tools
         /// <param name="state"></param>
         protected void Update(object state)
         {
+            if (stopped)
+                return;
 
             int i;
 
@@ -608,6 +612,16 @@ namespace Edaq530Tools
 
             RefreshGraph();
 
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                stopped = true;
+                timer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         protected void RefreshGraph()

@@ -236,6 +236,9 @@ namespace Edaq530Tools
         /// </summary>
         public void Connect()
         {
+            if (port != null && port.IsOpen)
+                port.Close();
+
             port = new Ftdi();
             port.Open();
             port.BaudRate = Edaq530.BaudRate;
@@ -278,7 +281,8 @@ namespace Edaq530Tools
             }
 
             device.Channels = channels;
-            device.StartSampling();
+            try { device.StartSampling(); }
+            catch { foreach (var plotter in plotters) plotter.Stop(); throw; }
             UpdateButtons();
         }
 

@@ -124,7 +124,7 @@ namespace Edaq530Tools
             }
             else
             {
-                SetValue(double.NaN, string.Empty);
+                SetValue(oldValue, string.Empty);
             }
         }
         protected void SetNumericFormat(string numericString)

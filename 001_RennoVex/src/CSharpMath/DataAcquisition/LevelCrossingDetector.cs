@@ -149,7 +149,7 @@ namespace Noise.DataAcquisition
             levelCrossing = null;
             if (value > up)  // over level+h
             {
-                if (lastValue <= down) // previous was < level-h
+                if (lastValue < down) // previous was < level-h
                 {
                     upBegun = downBegun = false;
                     oldTime = lastTime;
@@ -173,9 +173,9 @@ namespace Noise.DataAcquisition
                     }
                 }
             }
-            else if (value < up && value > down) // under level+h AND over level-h
+            else if (value <= up && value >= down) // from level-h to level+h
             {
-                if (lastValue >= up) // overshoot
+                if (lastValue > up) // overshoot
                 {
                     upBegun = false;
                     downBegun = true;
@@ -184,7 +184,7 @@ namespace Noise.DataAcquisition
                     isCrossing = false;
                     levelCrossing = null;
                 }
-                else if (lastValue <= down) // undershoot
+                else if (lastValue < down) // undershoot
                 {
                     upBegun = true;
                     downBegun = false;
@@ -196,7 +196,7 @@ namespace Noise.DataAcquisition
             }
             else if (value < down) // under level-h
             {
-                if (lastValue >= up)
+                if (lastValue > up)
                 {
                     upBegun = downBegun = false;
                     oldTime = lastTime;

@@ -167,7 +167,7 @@ namespace RennoVex.SignalAnalysis
 
 			if (value > upperThreshold)
 			{
-				if (lastValue <= lowerThreshold)
+				if (lastValue < lowerThreshold)
 				{
 					upBegun = false;
 					downBegun = false;
@@ -193,9 +193,9 @@ namespace RennoVex.SignalAnalysis
 					}
 				}
 			}
-			else if (value < upperThreshold && value > lowerThreshold)
+			else if (value <= upperThreshold && value >= lowerThreshold)
 			{
-				if (lastValue >= upperThreshold)
+				if (lastValue > upperThreshold)
 				{
 					upBegun = false;
 					downBegun = true;
@@ -204,7 +204,7 @@ namespace RennoVex.SignalAnalysis
 					found = false;
 					levelCrossing = null;
 				}
-				else if (lastValue <= lowerThreshold)
+				else if (lastValue < lowerThreshold)
 				{
 					upBegun = true;
 					downBegun = false;
@@ -216,7 +216,7 @@ namespace RennoVex.SignalAnalysis
 			}
 			else if (value < lowerThreshold)
 			{
-				if (lastValue >= upperThreshold)
+				if (lastValue > upperThreshold)
 				{
 					upBegun = false;
 					downBegun = false;

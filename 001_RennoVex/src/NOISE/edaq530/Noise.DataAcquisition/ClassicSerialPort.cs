@@ -64,7 +64,9 @@ namespace Noise.DataAcquisition
           if (this.BytesToRead<1)
             return null;
           byte[] data=new byte[this.BytesToRead];
-          Read(data,0,data.Length);
+          int read=Read(data,0,data.Length);
+          if(read<data.Length)
+            System.Array.Resize(ref data,read);
           return data;
         }
         #endregion
