@@ -365,7 +365,7 @@ namespace Edaq530Tools
                 }
                 else
                 {
-                    ctb += "\t";
+                    ctb += "\t\t";
                 }
 
                 if (downCrossings.Points.Count > 0)

@@ -232,7 +232,7 @@ namespace RennoVex.SignalAnalysis
 
             if ( value > bound2 )
             {
-                if ( this.lastValue <= bound1 ) // Below Downlimit
+                if ( this.lastValue < bound1 ) // Below Downlimit
                 {
                     this.upBegun = false;
                     this.downBegun = false;
@@ -259,9 +259,9 @@ namespace RennoVex.SignalAnalysis
                     }
                 }
             }
-            else if ( value < bound2 && value > bound1 ) // Between Downlimit and Uplimit
+            else if ( value <= bound2 && value >= bound1 ) // Between Downlimit and Uplimit
             {
-                if ( this.lastValue >= bound2 ) // Above Uplimit
+                if ( this.lastValue > bound2 ) // Above Uplimit
                 {
                     this.upBegun = false;
                     this.downBegun = true;
@@ -270,7 +270,7 @@ namespace RennoVex.SignalAnalysis
                     result = false;
                     levelCrossing = null;
                 }
-                else if ( this.lastValue <= bound1 ) // Below Downlimit
+                else if ( this.lastValue < bound1 ) // Below Downlimit
                 {
                     this.upBegun = true;
                     this.downBegun = false;
@@ -282,7 +282,7 @@ namespace RennoVex.SignalAnalysis
             }
             else if ( value < bound1 ) // Below Downlimit
             {
-                if ( this.lastValue >= bound2 ) // Above Uplimit
+                if ( this.lastValue > bound2 ) // Above Uplimit
                 {
                     this.upBegun = false;
                     this.downBegun = false;

@@ -389,6 +389,9 @@ namespace Noise.DataAcquisition
       {
         received = new byte[numberAvailable];
         status = Read(received, numberAvailable, ref numberBytes);
+        CheckStatus(true);
+        if (numberBytes < numberAvailable)
+          Array.Resize(ref received, (int)numberBytes);
         return received;
       }
       return null;

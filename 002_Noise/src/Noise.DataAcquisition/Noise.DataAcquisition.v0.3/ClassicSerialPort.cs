@@ -58,7 +58,8 @@ namespace Noise.DataAcquisition
             if (BytesToRead > 0)
             {
                 byte[] buffer = new byte[BytesToRead];
-                Read(buffer, 0, buffer.Length);
+                for (int read = 0; read < buffer.Length;)
+                    read += Read(buffer, read, buffer.Length - read);
                 return buffer;
             }
             return null;

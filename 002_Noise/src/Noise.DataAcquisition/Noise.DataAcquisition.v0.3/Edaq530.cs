@@ -267,7 +267,7 @@ namespace Noise.DataAcquisition
             {
                 Send(writeBuffer);
                 readBuffer = Port.Read(readCount);
-                voltages = ConvertToVoltages(readBuffer);
+                voltages = ConvertToVoltages(readBuffer, writeBuffer[writeBuffer.Length - 1]);
             }
             finally
             {
@@ -503,8 +503,9 @@ namespace Noise.DataAcquisition
         /// Computes the voltage values from bytes.
         /// </summary>
         /// <param name="bytes">The read bytes.</param>
+        /// <param name="number">The number of conversions the unit summed into each value.</param>
         /// <returns>The voltages computed from read bytes.</returns>
-        protected double[] ConvertToVoltages(byte[] bytes)
+        protected double[] ConvertToVoltages(byte[] bytes, int number)
         {
             double[] voltages = new double[bytes.Length / 2];
             int code;
@@ -513,7 +514,7 @@ namespace Noise.DataAcquisition
                 code = bytes[2 * i] << 8;
                 code += bytes[2 * i + 1];
 
-                voltages[i] = (MinVoltage + quantum * code) / this.averages.Number;
+                voltages[i] = MinVoltage + quantum * code / number;
             }
 
             return voltages;
@@ -550,7 +551,7 @@ namespace Noise.DataAcquisition
                         cell[j] = readBlocks[i + j];
                     }
 
-                    voltages = this.ConvertToVoltages(cell);
+                    voltages = this.ConvertToVoltages(cell, this.averages.Number);
 
                     lock ((this.channels as System.Collections.ICollection).SyncRoot)
                     {

@@ -220,7 +220,7 @@ namespace RennoVex.SignalAnalysis
       if (value > highLevel)
       {
         // Value is above high level.
-        if (lastValue <= lowLevel)
+        if (lastValue < lowLevel)
         {
           // Last value was below low level, and last value detected as up crossing.
           upBegun = false;
@@ -249,11 +249,11 @@ namespace RennoVex.SignalAnalysis
           }
         }
       }
-      else if (value < highLevel && value > lowLevel)
+      else if (value <= highLevel && value >= lowLevel)
       {
         // Value is between low and high levels.
 
-        if (lastValue >= highLevel)
+        if (lastValue > highLevel)
         {
           // Last value was above high level - down crossing initiated.
           upBegun = false;
@@ -264,7 +264,7 @@ namespace RennoVex.SignalAnalysis
 
 
         }
-        else if (lastValue <= lowLevel)
+        else if (lastValue < lowLevel)
         {
           // Last value was below low level - up crossing initiated.
           upBegun = true;
@@ -279,7 +279,7 @@ namespace RennoVex.SignalAnalysis
       {
         // Value is below low level.
 
-        if (lastValue >= highLevel)
+        if (lastValue > highLevel)
         {
           // Last value was above high level, last value detected as down crossing.
           upBegun = false;

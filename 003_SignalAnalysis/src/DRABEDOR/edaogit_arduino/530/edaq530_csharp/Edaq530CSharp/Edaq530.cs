@@ -444,7 +444,7 @@ namespace Noise.DataAcquisition
 			{
 				rawValue = (int)(bytes[2 * i]) << 8;
 				rawValue += (int)(bytes[2 * i + 1]);
-				voltages[i] = (MinVoltage + (this.quantum * rawValue)) / number;
+				voltages[i] = MinVoltage + this.quantum * rawValue / number;
 			}
 			return voltages;
 		}

@@ -479,6 +479,8 @@ namespace Noise.DataAcquisition
 				byte[] bytes = new byte[n];
 				status = this.Read(bytes, n, ref bytesRead);
 				CheckStatus(true);
+				if (bytesRead < n)
+					System.Array.Resize(ref bytes, (int)bytesRead);
 				return bytes;
 			}
 			return null;
