@@ -632,7 +632,9 @@ namespace Edaq530Tools
 
             if (InvokeRequired)
             {
-                Invoke(new MethodInvoker(RefreshGraph));
+                // a window being closed has no handle left to draw on
+                if (IsHandleCreated)
+                    Invoke(new MethodInvoker(RefreshGraph));
                 return;
             }
 
