@@ -192,7 +192,7 @@ namespace FTD2XX_NET
           break;
         case 'M':
           // the sums of n conversions of each input, all taken now
-          foreach (var sum in GetSums(clock.Elapsed.TotalSeconds)) Enqueue(sum / (1 << averagesCode) * Math.Max(1, (int)parameters[0]));
+          foreach (var sum in GetSums(clock.Elapsed.TotalSeconds, Math.Max(1, (int)parameters[0]))) Enqueue(sum);
           break;
         case 'S':
           streamStart = clock.Elapsed.TotalSeconds;
@@ -222,20 +222,20 @@ namespace FTD2XX_NET
       long due = (long)((clock.Elapsed.TotalSeconds - streamStart) * rate);
 
       for (; scansSent < due; scansSent++)
-        foreach (var sum in GetSums(streamStart + scansSent / rate)) Enqueue(sum);
+        foreach (var sum in GetSums(streamStart + scansSent / rate, 1 << averagesCode)) Enqueue(sum);
     }
 
     /// <summary>
-    /// The sums of the set number of twelve bit conversions of each input at time t.
+    /// The sums of a number of twelve bit conversions of each input at time t.
     /// </summary>
-    private int[] GetSums(double t)
+    private int[] GetSums(double t, int number)
     {
       var inputs = GetInputs(t);
       var sums = new int[3];
       for (int c = 0; c < 3; c++)
       {
         int conversion = (int)Math.Round(inputs[c] / FullScale * 4096);
-        sums[c] = Math.Min(4095, Math.Max(0, conversion)) * (1 << averagesCode);
+        sums[c] = Math.Min(4095, Math.Max(0, conversion)) * number;
       }
       return sums;
     }

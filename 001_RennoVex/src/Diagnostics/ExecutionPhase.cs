@@ -87,8 +87,7 @@ namespace RennoVex.Diagnostics
 		}
 		
 		public void Reset() {
-			duration = null;
-			share = null;
+			Clear();
 			durationStatistics.Reset();
 			shareStatistics.Reset();
 		}
