@@ -20,7 +20,7 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // L1: number format "F3" typed into the axis editor changes the graph's y scale (0 -> 0.000); "Discard changes" brings "g" and the picture back
+        [Fact] // number format "F3" typed into the axis editor changes the graph's y scale (0 -> 0.000); "Discard changes" brings "g" and the picture back
         public void AxisEditorEditShowsOnGraphAndDiscardRestores()
         {
             var graph = GraphTests.NewGraph();
@@ -39,7 +39,7 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // L1: a minimum typed into the axis editor reaches the axis when Enter is pressed, before the box loses focus
+        [Fact] // a minimum typed into the axis editor reaches the axis when Enter is pressed, before the box loses focus
         public void AxisEditorEnterWritesTypedMinimum()
         {
             var graph = GraphTests.NewGraph();
@@ -54,7 +54,7 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // L2: picking a curve without a symbol after one with a symbol, or no curve, leaves the earlier curves as they were;
+        [Fact] // picking a curve without a symbol after one with a symbol, or no curve, leaves the earlier curves as they were;
                // ReadValueChanges shows a width set on the curve from outside
         public void CurveEditorLeavesCurvesItNoLongerEdits()
         {
@@ -85,7 +85,7 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // L2: line width 6 set in the curve editor thickens the graph's curve; "Discard changes" brings width 2 and the picture back;
+        [Fact] // line width 6 set in the curve editor thickens the graph's curve; "Discard changes" brings width 2 and the picture back;
                // an edit to the second curve picked, "Line", leaves the first curve as it was
         public void CurveEditorEditShowsOnGraphAndDiscardRestores()
         {

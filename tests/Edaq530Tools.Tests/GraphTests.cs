@@ -52,7 +52,7 @@ namespace Edaq530Tools.Tests
         static bool HasRed(Bitmap bitmap, Rectangle area) =>
             Enumerable.Range(area.Left, area.Width).Any(x => Enumerable.Range(area.Top, area.Height).Any(y => bitmap.GetPixel(x, y).ToArgb() == Color.Red.ToArgb()));
 
-        [Fact] // J12: dragging from data (2,6) to (4,3) zooms to x 2..4, y 3..6 (within a pixel); "Reset zoom" autoscales to the data, 0..10
+        [Fact] // dragging from data (2,6) to (4,3) zooms to x 2..4, y 3..6 (within a pixel); "Reset zoom" autoscales to the data, 0..10
         public void ZoomToRectangleAndReset()
         {
             var graph = NewGraph();
@@ -67,7 +67,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(new[] { 0.0, 10, 0, 10 }, new[] { graph.AxisX.Minimum, graph.AxisX.Maximum, graph.AxisY.Minimum, graph.AxisY.Maximum });
         }
 
-        [Fact] // J12: the bounds dialog (what a double click on an axis opens) gives back the bounds typed into it
+        [Fact] // the bounds dialog (what a double click on an axis opens) gives back the bounds typed into it
         public void BoundsDialogGivesTypedBounds()
         {
             using (var editor = new AxisBoundsEditor(0, 10, true))
@@ -80,7 +80,7 @@ namespace Edaq530Tools.Tests
             }
         }
 
-        [Fact] // J13: the saved PNG is the graph's picture: its size, and the red curve at data point (5,5)
+        [Fact] // the saved PNG is the graph's picture: its size, and the red curve at data point (5,5)
         public void SaveImageWritesThePicture()
         {
             var graph = NewGraph();
@@ -95,7 +95,7 @@ namespace Edaq530Tools.Tests
             File.Delete(path);
         }
 
-        [Fact] // J13: one plot clause per drawn curve (the empty one left out), then each curve's data inline, ended by "end"
+        [Fact] // one plot clause per drawn curve (the empty one left out), then each curve's data inline, ended by "end"
         public void GnuPlotScriptHasPlotClausesAndData()
         {
             var graph = new NoiseGraph();

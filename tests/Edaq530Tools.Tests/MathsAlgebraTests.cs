@@ -11,7 +11,7 @@ namespace Edaq530Tools.Tests
     [Collection("Maths")]
     public class MathsAlgebraTests
     {
-        // L8. A = [[0,2,1],[1,1,0],[2,0,3]] (det -8) needs a row swap for its first pivot;
+        // A = [[0,2,1],[1,1,0],[2,0,3]] (det -8) needs a row swap for its first pivot;
         // A x = (5, 2, 11) has the solution x = (1, 1, 3).
         [Fact]
         public void MatrixSolvesInvertsMultipliesAddsAndTransposes()
@@ -53,7 +53,7 @@ namespace Edaq530Tools.Tests
             Assert.Throws<InvalidOperationException>(() => Matrix.Solve(a, Matrix.CreateColumnVector(new double[] { 3, 6 })));
         }
 
-        // L9. 100 samples over 1 s of 2 sin(2 pi 5 t + 0.5) + sin(2 pi 12 t + 1), fitted from guesses near them.
+        // 100 samples over 1 s of 2 sin(2 pi 5 t + 0.5) + sin(2 pi 12 t + 1), fitted from guesses near them.
         [Fact]
         public void GaussNewtonFitsTheAmplitudesFrequenciesAndPhasesOfSines()
         {
@@ -78,7 +78,7 @@ namespace Edaq530Tools.Tests
                 Assert.Equal(expected[ii], function.Parameters[ii], 1e-3);
         }
 
-        // The L9 fitter with its worker's end in view.
+        // The fitter with its worker's end in view.
         class WatchedFitter : GaussNewtonFitter
         {
             public bool? Cancelled;
@@ -86,7 +86,7 @@ namespace Edaq530Tools.Tests
                 worker.RunWorkerCompleted += (sender, e) => Cancelled = e.Cancelled;
         }
 
-        // L9. Noisy samples never bring the residual sum below the error limit, so StopIteration is the only way to end the fit.
+        // Noisy samples never bring the residual sum below the error limit, so StopIteration is the only way to end the fit.
         [Fact]
         public void GaussNewtonStopsWhenAskedAndReportsCancellation()
         {
@@ -103,7 +103,7 @@ namespace Edaq530Tools.Tests
             Assert.True(fitter.Cancelled);
         }
 
-        // L10. x^2 - 2 = 0 from 1 and 2: sqrt 2.
+        // x^2 - 2 = 0 from 1 and 2: sqrt 2.
         [Fact]
         public void SecantSolvesAnEquationForTheChosenParameter()
         {

@@ -9,7 +9,7 @@ namespace Edaq530Tools.Tests
     [Collection("Maths")]
     public class MathsBinaryTests
     {
-        // L15. 1.0 is 00 00 00 00 00 00 F0 3F (little-endian IEEE 754): Base64 "AAAAAAAA8D8=".
+        // 1.0 is 00 00 00 00 00 00 F0 3F (little-endian IEEE 754): Base64 "AAAAAAAA8D8=".
         [Fact]
         public void DoublesAndComplexesRoundTripThroughBytesAndBase64()
         {

@@ -17,7 +17,7 @@ namespace Edaq530Tools.Tests
             return Enumerable.Range(0, 64).Select(i => amplitude * f(2 * Math.PI * k * i / 64.0)).ToArray();
         }
 
-        // L14. A sine of amplitude 3 at bin 5 carries the power 3^2/2 = 4.5 in bin 5 of the one-sided spectrum;
+        // A sine of amplitude 3 at bin 5 carries the power 3^2/2 = 4.5 in bin 5 of the one-sided spectrum;
         // its density is 4.5 / df, df = 1 / (64 * 0.001 s).
         [Fact]
         public void PowerSpectrumPeaksAtTheSinesBin()

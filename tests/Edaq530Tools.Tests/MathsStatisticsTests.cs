@@ -18,7 +18,7 @@ namespace Edaq530Tools.Tests
     [Collection("Maths")]
     public class MathsStatisticsTests
     {
-        // L5. Sxx = 5, Sxy = 11, Syy = 26: slope 11/5, intercept 4 - 2.2*1.5, R^2 = 121/130.
+        // Sxx = 5, Sxy = 11, Syy = 26: slope 11/5, intercept 4 - 2.2*1.5, R^2 = 121/130.
         [Fact]
         public void LinearFitGivesSlopeInterceptAndRSquare()
         {
@@ -28,7 +28,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(121.0 / 130.0, fit.RSquare, 12);
         }
 
-        // L5. {2,4,4,4,5,5,7,9}: mean 5, squares 232, deviations 32.
+        // {2,4,4,4,5,5,7,9}: mean 5, squares 232, deviations 32.
         [Fact]
         public void DoubleListStatisticsOfAKnownSample()
         {
@@ -69,7 +69,7 @@ namespace Edaq530Tools.Tests
             Assert.Throws<InvalidOperationException>(() => Statistics.GetLinearFit(new double[] { 1 }, new double[] { 1, 2 }));
         }
 
-        // L6. Doubles as above; complex {1+i, 3-i}: mean 2, |z - mean|^2 = 2 + 2, SD = sqrt(4/1).
+        // Doubles as above; complex {1+i, 3-i}: mean 2, |z - mean|^2 = 2 + 2, SD = sqrt(4/1).
         [Fact]
         public void AccumulatorsGiveMeanStandardDeviationAndError()
         {
@@ -103,7 +103,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(4e9 / Math.Sqrt(2), longs.StandardDeviation, 3);
         }
 
-        // L6. The phases' shares of a cycle add up to 100 %.
+        // The phases' shares of a cycle add up to 100 %.
         [Fact]
         public void ExecutionCycleTimesItsPhases()
         {
@@ -127,7 +127,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(100, cycle["a"].Share.Value, 9);
         }
 
-        // L7. {1, 3, 5}: mean 3, sample SD 2, standard error 2/sqrt(3).
+        // {1, 3, 5}: mean 3, sample SD 2, standard error 2/sqrt(3).
         [Fact]
         public void DataPointAccumulatesMeanAndStandardError()
         {
@@ -172,7 +172,7 @@ namespace Edaq530Tools.Tests
             Assert.True(interval.Equals(copy));
         }
 
-        // L11. {0,2,3,4,4,4,4,7}: SD = sqrt(28/7) = 2, bin width 3.5*2/8^(1/3) = 3.5:
+        // {0,2,3,4,4,4,4,7}: SD = sqrt(28/7) = 2, bin width 3.5*2/8^(1/3) = 3.5:
         // [0, 3.5) holds 0, 2, 3; the last bin [3.5, 7] holds 4, 4, 4, 4 and the maximum 7.
         [Fact]
         public void HistogramCountsEveryValueUpToTheMaximum()
@@ -197,7 +197,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(5 / (10 * 3.5), histogram.GetFrequencies(true)[2].Y, 12);
         }
 
-        // L12. Peaks every 10 ms at 0, 80, 170, 258, 338, 419: intervals 0.80, 0.90, 0.88, 0.80, 0.81 s;
+        // Peaks every 10 ms at 0, 80, 170, 258, 338, 419: intervals 0.80, 0.90, 0.88, 0.80, 0.81 s;
         // successive differences +0.10, -0.02, -0.08, +0.01 s. |d| > 50 ms twice in 4: pNN50 = 50 %.
         // STV = sum |d| / (sqrt(2) * 5 intervals) = 0.21 / (5 sqrt 2); RMSSD = sqrt(0.0169 / 4) = 0.065.
         [Fact]
@@ -213,7 +213,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(50, new Pnn50("ms").Evaluate(new double[] { 100, -20, -80, 10 }), 9);
         }
 
-        // L13. Exponent 2 on [1, 10]: c = 1/0.9, expected value c ln 10; the minimum found is 1, the maximum 10.
+        // Exponent 2 on [1, 10]: c = 1/0.9, expected value c ln 10; the minimum found is 1, the maximum 10.
         [Fact]
         public void PowerLawMinimumAndMaximumFollowFromTheExpectedValue()
         {

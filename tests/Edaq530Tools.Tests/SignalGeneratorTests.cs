@@ -7,7 +7,7 @@ namespace Edaq530Tools.Tests
 {
     public class SignalGeneratorTests
     {
-        // L20: chirp of f = 0 1 2 3 Hz every 0.25 s steps its phase by 2 pi f dt = 0, pi/2, pi: phases 0 0 pi/2 3pi/2, so 2 sin = 0 0 2 -2;
+        // chirp of f = 0 1 2 3 Hz every 0.25 s steps its phase by 2 pi f dt = 0, pi/2, pi: phases 0 0 pi/2 3pi/2, so 2 sin = 0 0 2 -2;
         // 2t + 1 on t = 0 .25 .5 .75 is 1 1.5 2 2.5; 10000 uniform values in [0, 1) have a mean within 0.01 of 0.5 (its s.d. is 0.003).
         [Fact]
         public void GeneratorsGiveKnownSignals()

@@ -15,7 +15,7 @@ namespace Edaq530Tools.Tests
             return copy;
         }
 
-        // L16: 0..1 in 5 steps of 0.25; 1..100 in 3 logarithmic steps of x10; 2 + 0.5 k.
+        // 0..1 in 5 steps of 0.25; 1..100 in 3 logarithmic steps of x10; 2 + 0.5 k.
         [Fact]
         public void ScalesGiveLinearAndLogarithmicValuesAndKeepThemThroughXml()
         {
@@ -48,7 +48,7 @@ namespace Edaq530Tools.Tests
             Assert.True(double.IsNaN(scale.StartValue));
         }
 
-        // L17: a = 1 3 5, b = 3 1 7 (b is also 1 2 4): mean of a and b = 2 2 6; (a - 1) / 4 = 0 0.5 1.
+        // a = 1 3 5, b = 3 1 7 (b is also 1 2 4): mean of a and b = 2 2 6; (a - 1) / 4 = 0 0.5 1.
         [Fact]
         public void ScaledSignalComputesAndKeepsItsValuesThroughXml()
         {
@@ -107,7 +107,7 @@ namespace Edaq530Tools.Tests
         }
 #pragma warning restore 618
 
-        // L18: half-width 1 sample, so 0 0 3 0 0 -> means of 0 0 | 0 0 3 | 0 3 0 | 3 0 0 | 0 0 = 0 1 1 1 0.
+        // half-width 1 sample, so 0 0 3 0 0 -> means of 0 0 | 0 0 3 | 0 3 0 | 3 0 0 | 0 0 = 0 1 1 1 0.
         [Fact]
         public void MovingAverageSmoothsScaledAndUnevenSignals()
         {
@@ -119,7 +119,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(new double[] { 0, 1, 1, 1, 0 }, uneven.Y);
         }
 
-        // L19: sin(2 pi 0.4 t) over 10 s has 4 maxima (t = 0.625, 3.125, 5.625, 8.125 s), 2.5 s apart.
+        // sin(2 pi 0.4 t) over 10 s has 4 maxima (t = 0.625, 3.125, 5.625, 8.125 s), 2.5 s apart.
         [Fact]
         public void PeakDetectorFindsTheFourPeaksOfASine()
         {

@@ -9,7 +9,7 @@ namespace Edaq530Tools.Tests
 {
     public class UtilityTests
     {
-        // L21: a decimal comma or a decimal point, whichever the text has.
+        // a decimal comma or a decimal point, whichever the text has.
         [Theory]
         [InlineData("-2.25", true, -2.25)]
         [InlineData("volt", false, double.NaN)]
@@ -20,7 +20,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal(value, result);
         }
 
-        // L21: words joined with capitals; extensions kept from the last one; a type written to XML and read back.
+        // words joined with capitals; extensions kept from the last one; a type written to XML and read back.
         [Fact]
         public void StringTypeAndFileNameHelpers()
         {
@@ -40,7 +40,7 @@ namespace Edaq530Tools.Tests
             Assert.Equal("List", TypeServices.GetGenericStrippedTypeName(typeof(List<int>)));
         }
 
-        // L22: the report of an exception thrown by the library, with a Data entry added.
+        // the report of an exception thrown by the library, with a Data entry added.
         [Fact]
         public void ExceptionReporterReportsMessageSourceMethodAndData()
         {
@@ -54,7 +54,7 @@ namespace Edaq530Tools.Tests
             Assert.Contains("Average", e.TargetSite.Name);
         }
 
-        // L23: 1..5 into 4 places keeps 2 3 4 5; adding 6 overwrites the oldest.
+        // 1..5 into 4 places keeps 2 3 4 5; adding 6 overwrites the oldest.
         [Fact]
         public void RingBufferKeepsTheLastValuesInOrder()
         {
