@@ -104,10 +104,10 @@ namespace Edaq530Tools {
             XmlNodeList channelSettings = xmlElement.SelectNodes("child::ChannelSettings");
 
             meas = xmlElement.SelectSingleNode("child::SamplingFrequency");
-            samplingFrequency = RobustParser.TryParse(meas.InnerXml, out double result) ? result : 100.0f;
+            samplingFrequency = RobustParser.TryParse(meas.InnerXml, out double frequency) ? frequency : 100.0f;
 
             meas = xmlElement.SelectSingleNode("child::RefreshInterval");
-            refreshInterval = int.TryParse(meas.InnerXml, out int result2) ? result2 : 100;
+            refreshInterval = int.TryParse(meas.InnerXml, out int interval) ? interval : 100;
 
             meas = xmlElement.SelectSingleNode("child::Averages");
             if (meas != null) {
@@ -119,10 +119,10 @@ namespace Edaq530Tools {
             xScaleTitle = meas.InnerText;
             meas = xmlElement.SelectSingleNode("child::XScale/Points");
 
-            xScalePoints = int.TryParse(meas.InnerXml, out int result3) ? result3 : 100;
+            xScalePoints = int.TryParse(meas.InnerXml, out int count) ? count : 100;
 
             meas = xmlElement.SelectSingleNode("child::DataBufferSize");
-            dataBufferSize = int.TryParse(meas.InnerXml, out result3) ? result3 : RingBuffer<double>.DefaultCapacity;
+            dataBufferSize = int.TryParse(meas.InnerXml, out count) ? count : RingBuffer<double>.DefaultCapacity;
 
             for (int i = 0; i < channelSettings.Count; i++) {
                 meas = channelSettings[i].SelectSingleNode("child::Name");
