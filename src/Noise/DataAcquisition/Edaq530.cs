@@ -196,21 +196,21 @@ namespace Noise.DataAcquisition
       ready.Reset();
 
       var meCmd = ConvertToBytes(MeasureCommand, new byte[] { averages > 0 ? averages : (byte)1 });
-      double[] vltages;
+      double[] voltages;
 
       try
       {
         Send(meCmd);
 
         var rdBytes = Port.Read(6);
-        vltages = ConvertToVoltages(rdBytes, meCmd[meCmd.Length - 1]);
+        voltages = ConvertToVoltages(rdBytes, meCmd[meCmd.Length - 1]);
       }
       finally
       {
         ready.Set();
       }
 
-      return vltages;
+      return voltages;
     }
 
     /// <summary>
@@ -331,17 +331,17 @@ namespace Noise.DataAcquisition
       try
       {
         // we will set the selector and pod modeparameters at once
-        var intfcng = new byte[3];
+        var selectors = new byte[3];
 
         // set selector mode on port 0
-        intfcng[0] = interfacing[0].Id == 2 ? (byte)2 : (byte)0;
+        selectors[0] = interfacing[0].Id == 2 ? (byte)2 : (byte)0;
         // set pod mode on port 1
-        intfcng[1] = interfacing[1].Id > 1 ? (byte)1 : (byte)0;
+        selectors[1] = interfacing[1].Id > 1 ? (byte)1 : (byte)0;
         // port 2 cannot be configured
-        intfcng[2] = 0;
+        selectors[2] = 0;
 
         // send it the sensor data to the unit
-        var scmCmd = ConvertToBytes("@C", intfcng);
+        var scmCmd = ConvertToBytes("@C", selectors);
         Send(scmCmd);
 
         // set the measurement mode
@@ -440,9 +440,7 @@ namespace Noise.DataAcquisition
     {
       if (samplingStarted.WaitOne(0))
       {
-        Exception ex = 
-          new InvalidOperationException("Operation cannot be executed whilst the device is in continuous mode.");
-        throw ex;
+        throw new InvalidOperationException("Operation cannot be executed whilst the device is in continuous mode.");
       }
     }
 
@@ -455,9 +453,7 @@ namespace Noise.DataAcquisition
     {
       if (!ready.WaitOne(1000))
       {
-        Exception ex = 
-          new InvalidOperationException("Timeout in waiting for the device to be ready.");
-        throw ex;
+        throw new InvalidOperationException("Timeout in waiting for the device to be ready.");
       }
     }
 

@@ -290,8 +290,7 @@ namespace Noise.DataAcquisition
       if (!ok)
         if (throwException)
         {
-          var ex = new IOException("Ftdi error: " + message);
-          throw ex;
+          throw new IOException("Ftdi error: " + message);
         }
  
       return ok;
@@ -432,19 +431,19 @@ namespace Noise.DataAcquisition
     public byte[] Read()
     {
       byte[] bytes;
-      uint readBytes = 0;
+      uint bytesAvailable = 0;
       uint bytesReturned = 0;
 
-      status = GetRxBytesAvailable(ref readBytes);
+      status = GetRxBytesAvailable(ref bytesAvailable);
       CheckStatus(true);
 
-      if (readBytes > 0)
+      if (bytesAvailable > 0)
       {
-        bytes = new byte[readBytes];
-        status = Read(bytes, readBytes, ref bytesReturned);
+        bytes = new byte[bytesAvailable];
+        status = Read(bytes, bytesAvailable, ref bytesReturned);
         CheckStatus(true);
 
-        if (bytesReturned < readBytes)
+        if (bytesReturned < bytesAvailable)
           Array.Resize(ref bytes, (int)bytesReturned);
         return bytes;
       }

@@ -96,13 +96,13 @@ namespace Noise.DataAcquisition
                 throw argumentException;
             }
             XmlNode node = xmlElement.SelectSingleNode("child::Level");
-            double @double;
-            this.level = RobustParser.TryParse(node.InnerXml, out @double) ? @double : 1.0d;
+            double number;
+            this.level = RobustParser.TryParse(node.InnerXml, out number) ? number : 1.0d;
             node = xmlElement.SelectSingleNode("child::Hysteresis");
-            this.hysteresis = RobustParser.TryParse(node.InnerXml, out @double) ? @double : 0.0d;
+            this.hysteresis = RobustParser.TryParse(node.InnerXml, out number) ? number : 0.0d;
             node = xmlElement.SelectSingleNode("child::IsActive");
-            Boolean @bool;
-            this.isActive = Boolean.TryParse(node.InnerXml, out @bool) ? @bool : true;
+            Boolean active;
+            this.isActive = Boolean.TryParse(node.InnerXml, out active) ? active : true;
         }
         public XmlElement ToXml(XmlDocument context)
         {
@@ -241,8 +241,7 @@ namespace Noise.DataAcquisition
             double lineSlope = (value - oldValue) / (time - oldTime);
             double timeIntercept = oldTime + (level - oldValue) / lineSlope;
             double valueIntercept = oldValue + (timeIntercept - oldTime) * lineSlope;
-            LevelCrossing levelCrossing = new LevelCrossing(timeIntercept, valueIntercept, direction);
-            return levelCrossing;
+            return new LevelCrossing(timeIntercept, valueIntercept, direction);
         }
         protected virtual void OnCyclesUpdated(EventArgs e)
         {

@@ -191,16 +191,16 @@ namespace Noise.DataAcquisition
 		/// <param name="quantityValues">A set of quantity values.</param>
 		public override void Calibrate(IList<double> voltageValues, IList<double> quantityValues)
 		{
-			double[] resistanceValues = new double[voltageValues.Count];
+			double[] logResistances = new double[voltageValues.Count];
 			double[] x = new double[quantityValues.Count];
 			double reference;
 			LinearFitResults results;
 
-			for (int i = 0; i < resistanceValues.Length; i++)
-				resistanceValues[i] = Math.Log(this.GetResistance(voltageValues[i]));
+			for (int i = 0; i < logResistances.Length; i++)
+				logResistances[i] = Math.Log(this.GetResistance(voltageValues[i]));
 			for (int i = 0; i < x.Length; i++) x[i] = 1.0 / (this.temperatureScale == TemperatureScale.Celsius ? ToKelvins(quantityValues[i]) : quantityValues[i]);
 
-			results = Statistics.GetLinearFit(x, resistanceValues);
+			results = Statistics.GetLinearFit(x, logResistances);
 			this.coefficient = results.Slope;
 			this.referenceTemperature = ToKelvins(25);
 			reference = results.Intercept + this.coefficient / this.referenceTemperature;
@@ -320,7 +320,7 @@ namespace Noise.DataAcquisition
 			XmlElement refElement = context.CreateElement("Reference");
 			XmlElement refTemp = context.CreateElement("Temperature");
 			XmlElement refRes = context.CreateElement("Resistance");
-			XmlElement probRes = context.CreateElement("ProbeResistance");
+			XmlElement probeRes = context.CreateElement("ProbeResistance");
 
 			result.SetAttribute("type", "Thermistor");
 			coefElement.SetAttribute("unit", "K");
@@ -335,9 +335,9 @@ namespace Noise.DataAcquisition
 			refElement.AppendChild(refRes);
 			result.AppendChild(refElement);
 
-			probRes.SetAttribute("unit", "Ω");
-			probRes.InnerXml = this.probeResistance.ToString(CultureInfo.InvariantCulture);
-			result.AppendChild(probRes);
+			probeRes.SetAttribute("unit", "Ω");
+			probeRes.InnerXml = this.probeResistance.ToString(CultureInfo.InvariantCulture);
+			result.AppendChild(probeRes);
 			return result;
 		}
 		/// <summary>
