@@ -181,9 +181,9 @@ namespace RennoVex.Controls
 
         internal void Scroll(int steps, int gridCount)
         {
-            double width = -steps * (maximum - minimum) / gridCount;
-            maximum += width;
-            minimum += width;
+            double shift = -steps * (maximum - minimum) / gridCount;
+            maximum += shift;
+            minimum += shift;
         }
 
         internal void Zoom(int steps)

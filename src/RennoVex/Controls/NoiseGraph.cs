@@ -347,15 +347,13 @@ namespace RennoVex.Controls {
         writer.WriteSeparatorLine(separatorLength);
 
         writer.AxisX.Format = GnuPlot.Axis.ToGnuPlotFormat(axisX.NumberFormat);
-        var xInterval = new Interval(axisX.Autoscaled ? Double.NegativeInfinity : axisX.Minimum, axisX.Autoscaled ? Double.PositiveInfinity : axisX.Maximum);
-        writer.AxisX.Range = xInterval;
+        writer.AxisX.Range = new Interval(axisX.Autoscaled ? Double.NegativeInfinity : axisX.Minimum, axisX.Autoscaled ? Double.PositiveInfinity : axisX.Maximum);
         writer.AxisX.Label = axisX.Title.Text;
         writer.WriteAxisX();
         writer.WriteSeparatorLine(separatorLength);
 
         writer.AxisY.Format = GnuPlot.Axis.ToGnuPlotFormat(axisY.NumberFormat);
-        var yInterval = new Interval(axisY.Autoscaled ? Double.NegativeInfinity : axisY.Minimum, axisY.Autoscaled ? Double.PositiveInfinity : axisY.Maximum);
-        writer.AxisY.Range = yInterval;
+        writer.AxisY.Range = new Interval(axisY.Autoscaled ? Double.NegativeInfinity : axisY.Minimum, axisY.Autoscaled ? Double.PositiveInfinity : axisY.Maximum);
         writer.AxisY.Label = axisY.Title.Text;
         writer.WriteAxisY();
         writer.WriteSeparatorLine(separatorLength);
@@ -396,22 +394,22 @@ namespace RennoVex.Controls {
     }
 
     protected void DrawFrame(Graphics graphics) {
-      int xSubGridLinePixel, ySubGridLinePixel, scaledWidth, scaledMargin, digitWidth, titleSize, subTextScaleWidth, subGridLineCount;
-      double subMinimum, yminmin, ymaxmax, ysubstep, xminmin, xmaxmax, xsubstep;
+      int xSubGridLinePixel, ySubGridLinePixel, xScaleHeight, yScaleWidth, rightSpace, titleSize, yTitleWidth, tickLength;
+      double tick, yTickMinimum, yTickMaximum, yTickStep, xTickMinimum, xTickMaximum, xTickStep;
       string label;
       SizeF size;
-      double symax, symin, tmp;
+      double value, ySpread, xSpread;
 
       if (xMin == xMax) {
-        symax = xMax;
-        tmp = 0.1;
-        if (symax > 1E-100) {
-          xMax = (1 + tmp) * symax;
-          xMin = (1 - tmp) * symax;
+        value = xMax;
+        xSpread = 0.1;
+        if (value > 1E-100) {
+          xMax = (1 + xSpread) * value;
+          xMin = (1 - xSpread) * value;
         } else {
-          if (symax < -1E-100) {
-            xMax = (1 - tmp) * symax;
-            xMin = (1 + tmp) * symax;
+          if (value < -1E-100) {
+            xMax = (1 - xSpread) * value;
+            xMin = (1 + xSpread) * value;
           } else {
             xMax = 1.0;
             xMin = -1.0;
@@ -420,15 +418,15 @@ namespace RennoVex.Controls {
       }
 
       if (yMin == yMax) {
-        symax = yMax;
-        symin = 0.1;
-        if (symax > 1E-100) {
-          yMax = (symin + 1) * symax;
-          yMin = (1 - symin) * symax;
+        value = yMax;
+        ySpread = 0.1;
+        if (value > 1E-100) {
+          yMax = (ySpread + 1) * value;
+          yMin = (1 - ySpread) * value;
         } else {
-          if (symax < -1E-100) {
-            yMax = (1 - symin) * symax;
-            yMin = (symin + 1) * symax;
+          if (value < -1E-100) {
+            yMax = (1 - ySpread) * value;
+            yMin = (ySpread + 1) * value;
           } else {
             yMax = 1.0;
             yMin = -1.0;
@@ -436,36 +434,36 @@ namespace RennoVex.Controls {
         }
       }
 
-      scaledMargin = TickLabelSize(graphics, AxisType.Y, 3, ref yMin, ref yMax, out yminmin, out ymaxmax, out ysubstep);
-      scaledWidth = TickLabelSize(graphics, AxisType.X, 3, ref xMin, ref xMax, out xminmin, out xmaxmax, out xsubstep) + 6;
+      yScaleWidth = TickLabelSize(graphics, AxisType.Y, 3, ref yMin, ref yMax, out yTickMinimum, out yTickMaximum, out yTickStep);
+      xScaleHeight = TickLabelSize(graphics, AxisType.X, 3, ref xMin, ref xMax, out xTickMinimum, out xTickMaximum, out xTickStep) + 6;
       size = graphics.MeasureString("ABC", axisX.ScaleFont);
 
       titleSize = axisX.Title.IsEmpty ? 0 : (int)(axisX.Title.Measure(graphics).Height * 1.2);
-      subTextScaleWidth = axisY.Title.IsEmpty ? 0 : (int)(axisY.Title.Measure(graphics).Height * 1.2);
+      yTitleWidth = axisY.Title.IsEmpty ? 0 : (int)(axisY.Title.Measure(graphics).Height * 1.2);
       scaledAxisFrameRectangle = new Rectangle(
-        drawRectangle.Left + subTextScaleWidth,
+        drawRectangle.Left + yTitleWidth,
         drawRectangle.Top,
-        drawRectangle.Width - subTextScaleWidth,
+        drawRectangle.Width - yTitleWidth,
         drawRectangle.Height - titleSize);
       axisFrameRectangle = new Rectangle(
-        scaledAxisFrameRectangle.Left + scaledMargin,
+        scaledAxisFrameRectangle.Left + yScaleWidth,
         scaledAxisFrameRectangle.Top + 1,
-        scaledAxisFrameRectangle.Width - scaledMargin,
-        scaledAxisFrameRectangle.Height - 1 - scaledWidth);
+        scaledAxisFrameRectangle.Width - yScaleWidth,
+        scaledAxisFrameRectangle.Height - 1 - xScaleHeight);
       curveRectangle = new Rectangle(
         axisFrameRectangle.Left + (drawRectangle.Width / 40),
         axisFrameRectangle.Top + (drawRectangle.Height / 40),
         axisFrameRectangle.Width - (drawRectangle.Width / 20),
         axisFrameRectangle.Height - (drawRectangle.Height / 20));
 
-      label = xmaxmax.ToString(axisX.NumberFormat);
+      label = xTickMaximum.ToString(axisX.NumberFormat);
       size = graphics.MeasureString(label, axisX.ScaleFont);
-      digitWidth = drawRectangle.Right -
+      rightSpace = drawRectangle.Right -
                    (int)Math.Floor(0.5 +
-                                   ((curveRectangle.Right - curveRectangle.Left) / (xMax - xMin)) * (xmaxmax - xMin)) -
+                                   ((curveRectangle.Right - curveRectangle.Left) / (xMax - xMin)) * (xTickMaximum - xMin)) -
                    curveRectangle.Left - (int)size.Width / 2 - 1;
-      if (digitWidth < 0) {
-        curveRectangle.Width += digitWidth;
+      if (rightSpace < 0) {
+        curveRectangle.Width += rightSpace;
       }
       if ((curveRectangle.Width < 10) || (curveRectangle.Height < 10)) {
         return;
@@ -514,16 +512,16 @@ namespace RennoVex.Controls {
         axisFrameRectangle.Left - drawRectangle.Left,
         axisFrameRectangle.Bottom - drawRectangle.Top);
 
-      subGridLineCount = Math.Max((drawRectangle.Right - drawRectangle.Left) / 100, 3);
+      tickLength = Math.Max((drawRectangle.Right - drawRectangle.Left) / 100, 3);
       size = graphics.MeasureString("8", axisX.ScaleFont);
       #endregion
 
       #region Drawing X Axis
-      subMinimum = xminmin;
+      tick = xTickMinimum;
       xGridCount = 0;
       do {
         xGridCount++;
-        xSubGridLinePixel = (int)Math.Floor(0.5 + x0 + dx * (subMinimum - xMin));
+        xSubGridLinePixel = (int)Math.Floor(0.5 + x0 + dx * (tick - xMin));
         if (axisX.GridVisible) {
           graphics.DrawLine(
             gridPen,
@@ -537,15 +535,15 @@ namespace RennoVex.Controls {
           xSubGridLinePixel,
           axisFrameRectangle.Top,
           xSubGridLinePixel,
-          axisFrameRectangle.Top + subGridLineCount);
+          axisFrameRectangle.Top + tickLength);
         graphics.DrawLine(
           tickPen,
           xSubGridLinePixel,
           axisFrameRectangle.Bottom - 1,
           xSubGridLinePixel,
-          axisFrameRectangle.Bottom - 1 - subGridLineCount);
+          axisFrameRectangle.Bottom - 1 - tickLength);
 
-        label = (Math.Abs(subMinimum) < xsubstep / 4 ? 0 : subMinimum).ToString(axisX.NumberFormat);
+        label = (Math.Abs(tick) < xTickStep / 4 ? 0 : tick).ToString(axisX.NumberFormat);
         size = graphics.MeasureString(label, axisX.ScaleFont);
         labelRectangle = new RectangleF(
           xSubGridLinePixel - (size.Width / 2.0F),
@@ -553,16 +551,16 @@ namespace RennoVex.Controls {
           size.Width,
           size.Height);
         graphics.DrawString(label, axisX.ScaleFont, axisX.ScaleBrush, labelRectangle);
-      } while ((subMinimum += xsubstep) < (xmaxmax + (xsubstep / 3.0)));
+      } while ((tick += xTickStep) < (xTickMaximum + (xTickStep / 3.0)));
       #endregion
 
       #region Drawing Y Axis
-      subMinimum = yminmin;
+      tick = yTickMinimum;
       yGridCount = 0;
       do {
         yGridCount++;
         ySubGridLinePixel = (int)Math.Floor(0.5 + y0
-        - dy * (subMinimum - yMin));
+        - dy * (tick - yMin));
         if (axisY.GridVisible) {
           graphics.DrawLine(
             gridPen,
@@ -575,16 +573,16 @@ namespace RennoVex.Controls {
           tickPen,
           axisFrameRectangle.Left,
           ySubGridLinePixel,
-          axisFrameRectangle.Left + subGridLineCount,
+          axisFrameRectangle.Left + tickLength,
           ySubGridLinePixel);
         graphics.DrawLine(
           tickPen,
           axisFrameRectangle.Right - 1,
           ySubGridLinePixel,
-          axisFrameRectangle.Right - 1 - subGridLineCount,
+          axisFrameRectangle.Right - 1 - tickLength,
           ySubGridLinePixel);
 
-        label = (Math.Abs(subMinimum) < ysubstep / 4 ? 0 : subMinimum).ToString(axisY.NumberFormat);
+        label = (Math.Abs(tick) < yTickStep / 4 ? 0 : tick).ToString(axisY.NumberFormat);
         size = graphics.MeasureString(label, axisY.ScaleFont);
         labelRectangle = new RectangleF(
           axisFrameRectangle.Left - scalePadding - size.Width,
@@ -592,7 +590,7 @@ namespace RennoVex.Controls {
           size.Width,
           size.Height);
         graphics.DrawString(label, axisY.ScaleFont, axisY.ScaleBrush, labelRectangle);
-      } while ((subMinimum += ysubstep) < (ymaxmax + (ysubstep / 3.0)));
+      } while ((tick += yTickStep) < (yTickMaximum + (yTickStep / 3.0)));
       #endregion
 
       #region Drawing titles
@@ -931,7 +929,7 @@ namespace RennoVex.Controls {
       string label;
       int size;
 
-      double length = maximum - minimum, interleaving;
+      double length = maximum - minimum, tick;
       tickStep = Math.Pow(10.0, Math.Floor(Math.Log10(length / desiredNumberOfTicks)));
       if (length / tickStep > 5 * desiredNumberOfTicks) {
         tickStep = tickStep * 5;
@@ -965,8 +963,8 @@ namespace RennoVex.Controls {
 
       size = 0;
       Axis scale = axis == AxisType.Y ? axisY : axisX;
-      for (interleaving = tickMinimum; interleaving < (tickMaximum + (tickStep / 2)); interleaving += tickStep) {
-        label = (Math.Abs(interleaving) < tickStep / 4 ? 0 : interleaving).ToString(scale.NumberFormat);
+      for (tick = tickMinimum; tick < (tickMaximum + (tickStep / 2)); tick += tickStep) {
+        label = (Math.Abs(tick) < tickStep / 4 ? 0 : tick).ToString(scale.NumberFormat);
         SizeF measure = graphics.MeasureString(label, scale.ScaleFont);
         size = Math.Max(size, (int)(axis == AxisType.Y ? measure.Width : measure.Height));
       }

@@ -64,17 +64,17 @@ namespace RennoVex.Controls
                     if (value > 0)
                     {
                         int startIndex = value < this.count ? this.count - value : 0;
-                        int endIndex = Math.Min(this.count, value);
+                        int keptCount = Math.Min(this.count, value);
                         double[] x = new double[value];
                         double[] y = new double[value];
                         if (this.count > 0)
                         {
-                            Array.Copy(this.x, startIndex, x, 0, endIndex);
-                            Array.Copy(this.y, startIndex, y, 0, endIndex);
+                            Array.Copy(this.x, startIndex, x, 0, keptCount);
+                            Array.Copy(this.y, startIndex, y, 0, keptCount);
                         }
                         this.x = x;
                         this.y = y;
-                        this.count = endIndex;
+                        this.count = keptCount;
                     }
                     else
                     {
@@ -278,8 +278,7 @@ namespace RennoVex.Controls
         {
             if (index > this.count)
             {
-                Exception ex = new ArgumentOutOfRangeException("index", index, "Index must be less than or equal to count.");
-                throw ex;
+                throw new ArgumentOutOfRangeException("index", index, "Index must be less than or equal to count.");
             }
 
             if (this.count == this.y.Length)
@@ -299,8 +298,7 @@ namespace RennoVex.Controls
         {
             if (index >= this.count)
             {
-                Exception ex = new ArgumentOutOfRangeException("index", index, "Index must be less than or equal to count.");
-                throw ex;
+                throw new ArgumentOutOfRangeException("index", index, "Index must be less than or equal to count.");
             }
 
             this.count--;
@@ -474,8 +472,7 @@ namespace RennoVex.Controls
                 {
                     if (this.index == 0 || this.index == this.list.count + 1)
                     {
-                        Exception ex = new InvalidOperationException();
-                        throw ex;
+                        throw new InvalidOperationException();
                     }
                     return this.current;
                 }

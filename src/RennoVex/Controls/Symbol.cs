@@ -113,11 +113,11 @@ namespace RennoVex.Controls
             {
                 PointF[] points = new PointF[3];
 
-                float tempor = this.size / 2;
+                float radius = this.size / 2;
                 double angle = Math.PI / 6;
-                points[0].X = (float)(centre.X - tempor * Math.Cos(angle));
-                points[0].Y = (float)(centre.Y + tempor * Math.Sin(angle));
-                points[1].X = (float)(centre.X + tempor * Math.Cos(angle));
+                points[0].X = (float)(centre.X - radius * Math.Cos(angle));
+                points[0].Y = (float)(centre.Y + radius * Math.Sin(angle));
+                points[1].X = (float)(centre.X + radius * Math.Cos(angle));
                 points[1].Y = points[0].Y;
                 points[2].X = centre.X;
                 points[2].Y = centre.Y - this.size / 2;
@@ -131,11 +131,11 @@ namespace RennoVex.Controls
             {
                 PointF[] points = new PointF[3];
 
-                float tempor = this.size / 2;
+                float radius = this.size / 2;
                 double angle = Math.PI / 6;
-                points[0].X = (float)(centre.X - tempor * Math.Cos(angle));
-                points[0].Y = (float)(centre.Y - tempor * Math.Sin(angle));
-                points[1].X = (float)(centre.X + tempor * Math.Cos(angle));
+                points[0].X = (float)(centre.X - radius * Math.Cos(angle));
+                points[0].Y = (float)(centre.Y - radius * Math.Sin(angle));
+                points[1].X = (float)(centre.X + radius * Math.Cos(angle));
                 points[1].Y = points[0].Y;
                 points[2].X = centre.X;
                 points[2].Y = centre.Y + this.size / 2;
