@@ -119,9 +119,9 @@ namespace RennoVex.Mathematics
 			double sum = 0;
 
 			double element;
-			foreach (double element2 in list)
+			foreach (double item in list)
 			{
-				element = element2;
+				element = item;
 				if (SkipNaN && double.IsNaN(element))
 					continue;
 				sum += element;
@@ -174,9 +174,9 @@ namespace RennoVex.Mathematics
 			int count = 0;
 			
 			double element;
-			foreach (double element2 in list)
+			foreach (double item in list)
 			{
-				element = element2;
+				element = item;
 
 				if (SkipNaN && double.IsNaN(element))
 					continue;
@@ -215,9 +215,9 @@ namespace RennoVex.Mathematics
 			double squareSum = 0;
 
 			int count = 0;
-			foreach (double element2 in list)
+			foreach (double item in list)
 			{
-				double element = element2;
+				double element = item;
 
 				if (SkipNaN && double.IsNaN(element))
 					continue;
@@ -254,11 +254,11 @@ namespace RennoVex.Mathematics
 				throw new InvalidOperationException("Cannot obtain standard error: the list is empty.");
 
 			double sd = GetSD(list, true);
-			int de = SkipNaN ? notNaNCount : list.Count;
-			if (de == 0)
+			int count = SkipNaN ? notNaNCount : list.Count;
+			if (count == 0)
 				return double.NaN;
 			else
-				return sd / Math.Sqrt(de);
+				return sd / Math.Sqrt(count);
 		}
 
 		/// <summary>

@@ -79,9 +79,9 @@ namespace RennoVex.Mathematics
 
 			int index;
 			double value;
-			foreach (double value2 in data)
+			foreach (double item in data)
 			{
-				value = value2;
+				value = item;
 				index = GetIndex(value);
 
 				if (index < 0)

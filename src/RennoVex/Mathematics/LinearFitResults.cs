@@ -81,14 +81,14 @@ namespace RennoVex.Mathematics
 		/// <returns>A <see cref="string"/> value describing this object.</returns>
 		public string ToString(params string[] format)
 		{
-			string interformat = (format != null && format.Length > 0) ? format[0] : "g2";
-			string sloformat = (format != null && format.Length > 1) ? format[1] : "g2";
-			string corrformat = (format != null && format.Length > 2) ? format[2] : "g2";
+			string interceptFormat = (format != null && format.Length > 0) ? format[0] : "g2";
+			string slopeFormat = (format != null && format.Length > 1) ? format[1] : "g2";
+			string correlationFormat = (format != null && format.Length > 2) ? format[2] : "g2";
 
-			string result = "Intercept: " + this.intercept.ToString(interformat) + Environment.NewLine;
-			result += "Slope: " + this.slope.ToString(sloformat);
+			string result = "Intercept: " + this.intercept.ToString(interceptFormat) + Environment.NewLine;
+			result += "Slope: " + this.slope.ToString(slopeFormat);
 			result += Environment.NewLine;
-			result += "Squared correlation coefficient (R^2): " + this.rSquare.ToString(corrformat);
+			result += "Squared correlation coefficient (R^2): " + this.rSquare.ToString(correlationFormat);
 
 			return result;
 		}

@@ -203,10 +203,10 @@ namespace RennoVex.Mathematics
 		/// <exception cref="InvalidOperationException">Thrown if the dimensions of the two matrices are not the same.</exception>
 		public static double[][] Add(double[][] matrix1, double[][] matrix2)
 		{
-			Exception dimsOk;
+			Exception exception;
 			int rows, columns;
 
-			if (CheckAdditiveCompatibility(matrix1, matrix2, out rows, out columns, out dimsOk))
+			if (CheckAdditiveCompatibility(matrix1, matrix2, out rows, out columns, out exception))
 			{
 				double[][] result = new double[rows][];
 
@@ -220,7 +220,7 @@ namespace RennoVex.Mathematics
 				return result;
 			}
 			else
-				throw dimsOk;
+				throw exception;
 		}
 
 		/// <summary>
@@ -659,10 +659,10 @@ namespace RennoVex.Mathematics
 		/// <exception cref="InvalidOperationException">Thrown if the dimensions of the two matrices are not the same.</exception>
 		public static double[][] Subtract(double[][] matrix1, double[][] matrix2)
 		{
-			Exception dimsOk;
+			Exception exception;
 			int rows, columns;
 
-			if (CheckAdditiveCompatibility(matrix1, matrix2, out rows, out columns, out dimsOk))
+			if (CheckAdditiveCompatibility(matrix1, matrix2, out rows, out columns, out exception))
 			{
 				double[][] result = new double[rows][];
 
@@ -676,7 +676,7 @@ namespace RennoVex.Mathematics
 				return result;
 			}
 			else
-				throw dimsOk;
+				throw exception;
 		}
 
 		/// <summary>

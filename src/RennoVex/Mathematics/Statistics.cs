@@ -117,14 +117,14 @@ namespace RennoVex.Mathematics
             double mean = GetMean(list);
             double sum = 0;
             int count = 0;
-            double temp, temp2;
+            double temp, difference;
             foreach (double element in list)
             {
                 temp = element;
                 if (!SkipNaN || !double.IsNaN(temp))
                 {
-                    temp2 = temp - mean;
-                    sum += temp2 * temp2;
+                    difference = temp - mean;
+                    sum += difference * difference;
                     count++;
                 }
             }
