@@ -91,7 +91,6 @@ namespace RennoVex.SignalAnalysis
             double[] signal = new double[frequencyScale.Count];
             double phase = initialPhase;
             ScaleByIncrement scale = new ScaleByIncrement(frequencyScale.Count, timeScale.Increment, timeScale.StartValue);
-            ScaledSignal signalObject;
 
             for (int index = 0; index < signal.Length; index++)
             {
@@ -99,8 +98,7 @@ namespace RennoVex.SignalAnalysis
                 phase += 2 * Math.PI * frequencyScale[index] * timeScale.Increment;
             }
 
-            signalObject = new ScaledSignal(scale, signal);
-            return signalObject;
+            return new ScaledSignal(scale, signal);
         }
 
         #endregion

@@ -254,8 +254,7 @@ namespace RennoVex.SignalAnalysis
 			double timeOfCrossing = oldTime + (level - oldValue) / slope;
 			double valueOfCrossing = oldValue + (timeOfCrossing - oldTime) * slope;
 
-			LevelCrossing crossing = new LevelCrossing(timeOfCrossing, valueOfCrossing, direction);
-			return crossing;
+			return new LevelCrossing(timeOfCrossing, valueOfCrossing, direction);
 		}
 
 		protected virtual void OnCyclesUpdated(EventArgs e)

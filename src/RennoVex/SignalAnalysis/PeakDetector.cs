@@ -20,12 +20,12 @@ namespace RennoVex.SignalAnalysis
 							((original as ScaledSignal).XScale.Increment) :
 							(original.X[1] - original.X[0]));
 
-			List<int> conv = FindPeaks(original.Y, dt, -1);
+			List<int> peakIndices = FindPeaks(original.Y, dt, -1);
 
-			UnevenSignal transformed = new UnevenSignal(conv.Count);
-			for (int i = 0; i < conv.Count; i++)
+			UnevenSignal transformed = new UnevenSignal(peakIndices.Count);
+			for (int i = 0; i < peakIndices.Count; i++)
 			{
-				transformed.Add(original.X[conv[i]], original[conv[i]]);
+				transformed.Add(original.X[peakIndices[i]], original[peakIndices[i]]);
 			}
 
 			return transformed;

@@ -132,8 +132,7 @@ namespace RennoVex.SignalAnalysis
 
 		public IScale Clone()
 		{
-			ScaleByBounds sbp = new ScaleByBounds(count, startValue, endValue, isLogarithmic) { Name = name, Unit = unit };
-			return sbp;
+			return new ScaleByBounds(count, startValue, endValue, isLogarithmic) { Name = name, Unit = unit };
 		}
 
 		#endregion

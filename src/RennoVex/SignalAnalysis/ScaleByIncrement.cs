@@ -107,8 +107,7 @@ namespace RennoVex.SignalAnalysis
 
 		public IScale Clone()
 		{
-			ScaleByIncrement sbi = new ScaleByIncrement(count, increment, startValue) { Name = name, Unit = unit };
-			return sbi;
+			return new ScaleByIncrement(count, increment, startValue) { Name = name, Unit = unit };
 		}
 
 		#endregion

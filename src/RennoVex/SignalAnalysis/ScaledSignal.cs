@@ -268,12 +268,12 @@ namespace RennoVex.SignalAnalysis
 
 		public static ScaledSignal operator -(ScaledSignal scaledSignal)
 		{
-			ScaledSignal difference = new ScaledSignal(scaledSignal.xScale.Clone());
+			ScaledSignal negation = new ScaledSignal(scaledSignal.xScale.Clone());
 			for (int i = 0; i < scaledSignal.Count; i++)
 			{
-				difference[i] = -scaledSignal[i];
+				negation[i] = -scaledSignal[i];
 			}
-			return difference;
+			return negation;
 		}
 
 		#region Additions & Substractions
@@ -325,12 +325,12 @@ namespace RennoVex.SignalAnalysis
 
 		public static ScaledSignal operator /(ScaledSignal scaledSignal, double d)
 		{
-			ScaledSignal product = new ScaledSignal(scaledSignal.xScale.Clone());
+			ScaledSignal quotient = new ScaledSignal(scaledSignal.xScale.Clone());
 			for (int i = 0; i < scaledSignal.Count; i++)
 			{
-				product[i] = scaledSignal[i] / d;
+				quotient[i] = scaledSignal[i] / d;
 			}
-			return product;
+			return quotient;
 		}
 
 		public static ScaledSignal operator /(double d, ScaledSignal scaledSignal)

@@ -87,9 +87,9 @@ namespace RennoVex.SignalAnalysis
             xmlElement.AppendChild(currentNode);
 
             currentNode = context.CreateElement("Data");
-            ((XmlElement)currentNode).SetAttribute("count", yValues.Count.ToString());
-            ((XmlElement)currentNode).SetAttribute("binaryEncoding", "Base64");
-            ((XmlElement)currentNode).InnerXml = Convert.ToBase64String(ConversionTools.GetBytes(yValues), Base64FormattingOptions.InsertLineBreaks);
+            currentNode.SetAttribute("count", yValues.Count.ToString());
+            currentNode.SetAttribute("binaryEncoding", "Base64");
+            currentNode.InnerXml = Convert.ToBase64String(ConversionTools.GetBytes(yValues), Base64FormattingOptions.InsertLineBreaks);
             xmlElement.AppendChild(currentNode);
 
             return xmlElement;
