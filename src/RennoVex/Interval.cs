@@ -259,31 +259,31 @@ namespace RennoVex
 
         public XmlElement ToXml(XmlDocument context)
         {
-            XmlElement displayRangeElement = context.CreateElement("Interval");
+            XmlElement intervalElement = context.CreateElement("Interval");
 
             if (!string.IsNullOrEmpty(name))
             {
-                displayRangeElement.SetAttribute("name", name);
+                intervalElement.SetAttribute("name", name);
             }
 
             if (!string.IsNullOrEmpty(unit))
             {
-                displayRangeElement.SetAttribute("unit", unit);
+                intervalElement.SetAttribute("unit", unit);
             }
 
             XmlElement minimumElement = context.CreateElement("Minimum");
             minimumElement.SetAttribute("included", includeMinimum.ToString());
             minimumElement.InnerXml = minimum.ToString();
 
-            displayRangeElement.AppendChild(minimumElement);
+            intervalElement.AppendChild(minimumElement);
 
             XmlElement maximumElement = context.CreateElement("Maximum");
             maximumElement.SetAttribute("included", includeMaximum.ToString());
             maximumElement.InnerXml = maximum.ToString();
 
-            displayRangeElement.AppendChild(maximumElement);
+            intervalElement.AppendChild(maximumElement);
 
-            return displayRangeElement;
+            return intervalElement;
         }
     }
 }

@@ -269,17 +269,17 @@ namespace RennoVex.GnuPlot
         {
             if (data == null) return;
 
-            double[][] _data = new double[data.Length][];
+            double[][] magnitudes = new double[data.Length][];
 
-            for (int i = 0; i < _data.Length; i++)
+            for (int i = 0; i < magnitudes.Length; i++)
             {
-                _data[i] = new double[data[i].Length];
+                magnitudes[i] = new double[data[i].Length];
 
                 for (int j = 0; j < data[i].Length; j++)
-                    _data[i][j] = data[i][j].Magnitude;
+                    magnitudes[i][j] = data[i][j].Magnitude;
             }
 
-            this.WriteInlineData(_data, format, separator);
+            this.WriteInlineData(magnitudes, format, separator);
         }
 
         public void WriteInlineData(RennoVex.Mathematics.Complex[][] data)
