@@ -123,7 +123,7 @@ namespace System.Windows.Forms.DataVisualization
 
         #region Simple properties
         protected volatile int             historyLength = 128;
-        protected int                      dueTime = -1;
+        protected int                      dueTime = Timeout.Infinite;
         protected int                      interval = 100;
         protected volatile Boolean         isReady = true;
         protected Boolean                  isLevelVisible = true;
@@ -141,7 +141,7 @@ namespace System.Windows.Forms.DataVisualization
             : base()
         {
             this.timeIncrement = timeIncrement;
-            timer = new System.Threading.Timer(new System.Threading.TimerCallback(Update), null, -1, interval);
+            timer = new System.Threading.Timer(new System.Threading.TimerCallback(Update), null, Timeout.Infinite, interval);
             dataBuffer = new RingBuffer<double[]>(historyLength);
             upBuffer = new RingBuffer<Point<double>>(32);
             downBuffer = new RingBuffer<Point<double>>(32);
@@ -393,7 +393,7 @@ namespace System.Windows.Forms.DataVisualization
         public void Stop()
         {
             stopped = true;
-            dueTime = -1;
+            dueTime = Timeout.Infinite;
             timer.Change(dueTime, interval);
         }
         #endregion Public members

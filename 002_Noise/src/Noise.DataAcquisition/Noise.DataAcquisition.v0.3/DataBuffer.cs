@@ -19,7 +19,7 @@ namespace Noise.DataAcquisition
 
         protected Timer timer;
         protected volatile bool stopped;
-        protected int dueTime = -1;
+        protected int dueTime = Timeout.Infinite;
         protected int interval = 100;
         protected RingBuffer<double[]> buffer;
 
