@@ -57,10 +57,10 @@ namespace Noise.DataAcquisition
     {
       get
       {
-        uint ltemp = 0;
-        status = GetRxBytesAvailable(ref ltemp);
+        uint bytes = 0;
+        status = GetRxBytesAvailable(ref bytes);
         CheckStatus(true);
-        return (int)ltemp;
+        return (int)bytes;
       }
     }
 
@@ -71,10 +71,10 @@ namespace Noise.DataAcquisition
     {
       get
       {
-        uint ltemp = 0;
-        status = GetTxBytesWaiting(ref ltemp);
+        uint bytes = 0;
+        status = GetTxBytesWaiting(ref bytes);
         CheckStatus(true);
-        return (int)ltemp;
+        return (int)bytes;
       }
     }
 
@@ -118,12 +118,12 @@ namespace Noise.DataAcquisition
         ushort flowctrl;
         switch (handshake)
         {
-        case Handshake.None: flowctrl = 0x0; break;
-        case Handshake.RequestToSend: flowctrl = 0x100; break;
+        case Handshake.None: flowctrl = FT_FLOW_CONTROL.FT_FLOW_NONE; break;
+        case Handshake.RequestToSend: flowctrl = FT_FLOW_CONTROL.FT_FLOW_RTS_CTS; break;
         case Handshake.RequestToSendXOnXOff:
           throw new InvalidOperationException("RequestToSendXOnXOff mode is not supported in this class.");
-        case Handshake.XOnXOff: flowctrl = 0x400; break;
-        default: flowctrl = 0x0; break;
+        case Handshake.XOnXOff: flowctrl = FT_FLOW_CONTROL.FT_FLOW_XON_XOFF; break;
+        default: flowctrl = FT_FLOW_CONTROL.FT_FLOW_NONE; break;
         }
         status = SetFlowControl(flowctrl, 0x11, 0x13); // XON (DC1) and XOFF (DC3), used in XOnXOff mode only
         CheckStatus(true);
@@ -157,10 +157,10 @@ namespace Noise.DataAcquisition
       {
         if (IsOpen)
         {
-          uint ID = 0;
-          status = GetDeviceID(ref ID);
+          uint id = 0;
+          status = GetDeviceID(ref id);
           CheckStatus(true);
-          return (int)ID;
+          return (int)id;
         }
         else
           return -1;
@@ -255,15 +255,15 @@ namespace Noise.DataAcquisition
     /// <returns><c>true</c>, if the property status is OK, <c>false</c> otherwise.</returns>
     public bool CheckStatus(bool throwException)
     {
-      bool stat = status == FT_STATUS.FT_OK;
-      string exc = status.ToString().Replace('_', '-');
-      if (!stat)
+      bool ok = status == FT_STATUS.FT_OK;
+      string message = status.ToString().Replace('_', '-');
+      if (!ok)
         if (throwException)
         {
-          Exception e = new IOException("Ftdi error: " + exc);
+          Exception e = new IOException("Ftdi error: " + message);
           throw e;
         }
-      return stat;
+      return ok;
     }
 
     void IPort.Close()
@@ -277,7 +277,7 @@ namespace Noise.DataAcquisition
     /// </summary>
     public void DiscardInBuffer()
     {
-      status = Purge(1);
+      status = Purge(FT_PURGE.FT_PURGE_RX);
       CheckStatus(true);
     }
 
@@ -286,7 +286,7 @@ namespace Noise.DataAcquisition
     /// </summary>
     public void DiscardOutBuffer()
     {
-      status = Purge(2);
+      status = Purge(FT_PURGE.FT_PURGE_TX);
       CheckStatus(true);
     }
 
@@ -405,20 +405,20 @@ namespace Noise.DataAcquisition
     /// <param name="parity">The parity.</param>
     public void SetTransmission(int dataBits, StopBits stopBits, Parity parity)
     {
-      byte data = (dataBits == 7 ? (byte)7 : (byte)8); // 8 is the default value for the interface
-      byte stop = (stopBits == StopBits.One ? (byte)0 : (byte)2); // 0 and 2, respectively
+      byte data = (dataBits == 7 ? FT_DATA_BITS.FT_BITS_7 : FT_DATA_BITS.FT_BITS_8); // 8 is the default value for the interface
+      byte stop = (stopBits == StopBits.One ? FT_STOP_BITS.FT_STOP_BITS_1 : FT_STOP_BITS.FT_STOP_BITS_2); // 0 and 2, respectively
       byte pari;
       this.dataBits = dataBits;
       this.stopBits = stopBits;
       this.parity = parity;
       switch (parity)
       {
-      case Parity.Even: pari = 0x2; break;
-      case Parity.Mark: pari = 0x3; break;
-      case Parity.None: pari = 0x0; break;
-      case Parity.Odd: pari = 0x1; break;
-      case Parity.Space: pari = 0x4; break;
-      default: pari = 0x0; break;
+      case Parity.Even: pari = FT_PARITY.FT_PARITY_EVEN; break;
+      case Parity.Mark: pari = FT_PARITY.FT_PARITY_MARK; break;
+      case Parity.None: pari = FT_PARITY.FT_PARITY_NONE; break;
+      case Parity.Odd: pari = FT_PARITY.FT_PARITY_ODD; break;
+      case Parity.Space: pari = FT_PARITY.FT_PARITY_SPACE; break;
+      default: pari = FT_PARITY.FT_PARITY_NONE; break;
       }
       status = SetDataCharacteristics(data, stop, pari);
       CheckStatus(true);
