@@ -79,10 +79,10 @@ namespace Noise.DataAcquisition
 
 			if ( xmlElement.Attributes [ "type" ].Value != "Linear" )
 			{
-				ArgumentException x = new ArgumentException ( "Invalid sensor type." );
-				x.Data.Add ( "Expected type", "Linear" );
-				x.Data.Add ( "Received type", xmlElement.Attributes [ "type" ].Value );
-				throw x;
+				ArgumentException ex = new ArgumentException ( "Invalid sensor type." );
+				ex.Data.Add ( "Expected type", "Linear" );
+				ex.Data.Add ( "Received type", xmlElement.Attributes [ "type" ].Value );
+				throw ex;
 			}
 
 			if ( xmlElement.HasChildNodes )
@@ -100,15 +100,15 @@ namespace Noise.DataAcquisition
 		public override string GetParameterString ( params string [ ] format )
 		{
 
-			string format1 = ( format != null && format.Length > 0 ) ? format [ 0 ] : "g3";
-			string format2 = ( format != null && format.Length > 1 ) ? format [ 1 ] : "g3";
+			string interceptFormat = ( format != null && format.Length > 0 ) ? format [ 0 ] : "g3";
+			string slopeFormat = ( format != null && format.Length > 1 ) ? format [ 1 ] : "g3";
 
-			string str = string.Format ( "Intercept: {0}", intercept.ToString ( format1 ) );
+			string str = string.Format ( "Intercept: {0}", intercept.ToString ( interceptFormat ) );
 
 			if ( !string.IsNullOrEmpty ( unit ) )
 				str += string.Format ( " {0}", unit );
 
-			str += Environment.NewLine + string.Format ( "Slope: {0}", slope.ToString ( format2 ) );
+			str += Environment.NewLine + string.Format ( "Slope: {0}", slope.ToString ( slopeFormat ) );
 			str += ( !string.IsNullOrEmpty ( unit ) ) ? string.Format ( " ({0})/V", unit ) : " 1/V";
 
 			return str;
@@ -124,18 +124,18 @@ namespace Noise.DataAcquisition
 		{
 
 			XmlElement xmlElement = base.ToXml ( context );
-			XmlElement v1 = context.CreateElement ( "Intercept" );
-			XmlElement v2 = context.CreateElement ( "Slope" );
+			XmlElement interceptElement = context.CreateElement ( "Intercept" );
+			XmlElement slopeElement = context.CreateElement ( "Slope" );
 
 			xmlElement.SetAttribute ( "type", "Linear" );
 
-			v1.SetAttribute ( "unit", unit );
-			v1.InnerXml = intercept.ToString ( CultureInfo.InvariantCulture );
-			xmlElement.AppendChild ( v1 );
+			interceptElement.SetAttribute ( "unit", unit );
+			interceptElement.InnerXml = intercept.ToString ( CultureInfo.InvariantCulture );
+			xmlElement.AppendChild ( interceptElement );
 
-			v2.SetAttribute ( "unit", !string.IsNullOrEmpty ( unit ) ? string.Format ( "({0})/V", unit ) : "1/V" );
-			v2.InnerXml = slope.ToString ( CultureInfo.InvariantCulture );
-			xmlElement.AppendChild ( v2 );
+			slopeElement.SetAttribute ( "unit", !string.IsNullOrEmpty ( unit ) ? string.Format ( "({0})/V", unit ) : "1/V" );
+			slopeElement.InnerXml = slope.ToString ( CultureInfo.InvariantCulture );
+			xmlElement.AppendChild ( slopeElement );
 
 			return xmlElement;
 
@@ -367,10 +367,10 @@ namespace Noise.DataAcquisition
 
 			if ( xmlElement.Attributes [ "type" ].Value != "Thermistor" )
 			{
-				ArgumentException x = new ArgumentException ( "Invalid sensor type." );
-				x.Data.Add ( "Expected type", "Thermistor" );
-				x.Data.Add ( "Received type", xmlElement.Attributes [ "type" ].Value );
-				throw x;
+				ArgumentException ex = new ArgumentException ( "Invalid sensor type." );
+				ex.Data.Add ( "Expected type", "Thermistor" );
+				ex.Data.Add ( "Received type", xmlElement.Attributes [ "type" ].Value );
+				throw ex;
 			}
 
 			switch ( unit )
@@ -413,14 +413,14 @@ namespace Noise.DataAcquisition
 		public override string GetParameterString ( params string [ ] format )
 		{
 
-			string format1 = ( format != null && format.Length > 0 ) ? format [ 0 ] : "f0";
-			string format2 = ( format != null && format.Length > 1 ) ? format [ 1 ] : "f2";
-			string format3 = ( format != null && format.Length > 2 ) ? format [ 2 ] : "f0";
-			string format4 = ( format != null && format.Length > 3 ) ? format [ 3 ] : "f0";
+			string referenceResistanceFormat = ( format != null && format.Length > 0 ) ? format [ 0 ] : "f0";
+			string referenceTemperatureFormat = ( format != null && format.Length > 1 ) ? format [ 1 ] : "f2";
+			string coefficientFormat = ( format != null && format.Length > 2 ) ? format [ 2 ] : "f0";
+			string probeResistanceFormat = ( format != null && format.Length > 3 ) ? format [ 3 ] : "f0";
 
-			string str = string.Format ( "Reference: {0} Ω at {1} K", referenceResistance.ToString ( format1 ), referenceTemperature.ToString ( format2 ) );
-			str += Environment.NewLine + string.Format ( "Coefficient: {0} K", coefficient.ToString ( format3 ) );
-			str += Environment.NewLine + string.Format ( "Probe resistance: {0} Ω", probeResistance.ToString ( format4 ) );
+			string str = string.Format ( "Reference: {0} Ω at {1} K", referenceResistance.ToString ( referenceResistanceFormat ), referenceTemperature.ToString ( referenceTemperatureFormat ) );
+			str += Environment.NewLine + string.Format ( "Coefficient: {0} K", coefficient.ToString ( coefficientFormat ) );
+			str += Environment.NewLine + string.Format ( "Probe resistance: {0} Ω", probeResistance.ToString ( probeResistanceFormat ) );
 
 			return str;
 
@@ -465,31 +465,31 @@ namespace Noise.DataAcquisition
 
 			XmlElement xmlElement = base.ToXml ( context );
 
-			XmlElement v1 = context.CreateElement ( "Coefficient" );
-			XmlElement v2 = context.CreateElement ( "Reference" );
-			XmlElement v3 = context.CreateElement ( "Temperature" );
-			XmlElement v4 = context.CreateElement ( "Resistance" );
-			XmlElement v5 = context.CreateElement ( "ProbeResistance" );
+			XmlElement coefficientElement = context.CreateElement ( "Coefficient" );
+			XmlElement referenceElement = context.CreateElement ( "Reference" );
+			XmlElement referenceTemperatureElement = context.CreateElement ( "Temperature" );
+			XmlElement referenceResistanceElement = context.CreateElement ( "Resistance" );
+			XmlElement probeResistanceElement = context.CreateElement ( "ProbeResistance" );
 
 			xmlElement.SetAttribute ( "type", "Thermistor" );
 
-			v1.SetAttribute ( "unit", "K" );
-			v1.InnerXml = coefficient.ToString ( CultureInfo.InvariantCulture );
-			xmlElement.AppendChild ( v1 );
+			coefficientElement.SetAttribute ( "unit", "K" );
+			coefficientElement.InnerXml = coefficient.ToString ( CultureInfo.InvariantCulture );
+			xmlElement.AppendChild ( coefficientElement );
 
-			v3.SetAttribute ( "unit", "K" );
-			v3.InnerXml = referenceTemperature.ToString ( CultureInfo.InvariantCulture );
-			v2.AppendChild ( v3 );
+			referenceTemperatureElement.SetAttribute ( "unit", "K" );
+			referenceTemperatureElement.InnerXml = referenceTemperature.ToString ( CultureInfo.InvariantCulture );
+			referenceElement.AppendChild ( referenceTemperatureElement );
 
-			v4.SetAttribute ( "unit", "Ω" );
-			v4.InnerXml = referenceResistance.ToString ( CultureInfo.InvariantCulture );
-			v2.AppendChild ( v4 );
+			referenceResistanceElement.SetAttribute ( "unit", "Ω" );
+			referenceResistanceElement.InnerXml = referenceResistance.ToString ( CultureInfo.InvariantCulture );
+			referenceElement.AppendChild ( referenceResistanceElement );
 
-			xmlElement.AppendChild ( v2 );
+			xmlElement.AppendChild ( referenceElement );
 
-			v5.SetAttribute ( "unit", "Ω" );
-			v5.InnerXml = probeResistance.ToString ( CultureInfo.InvariantCulture );
-			xmlElement.AppendChild ( v5 );
+			probeResistanceElement.SetAttribute ( "unit", "Ω" );
+			probeResistanceElement.InnerXml = probeResistance.ToString ( CultureInfo.InvariantCulture );
+			xmlElement.AppendChild ( probeResistanceElement );
 
 			return xmlElement;
 

@@ -159,12 +159,12 @@ namespace Noise.DataAcquisition
         while (receiving)
         {
           Port.Write(terminatorBytes);
-          byte[] recievedByte = Port.Read(1);
+          byte[] receivedByte = Port.Read(1);
           
-          receiving = recievedByte[0] != terminatorBytes[0];
+          receiving = receivedByte[0] != terminatorBytes[0];
           
           if (receiving)
-            returnValue += encoding.GetString(recievedByte);
+            returnValue += encoding.GetString(receivedByte);
         }
       }
       finally
@@ -189,8 +189,8 @@ namespace Noise.DataAcquisition
       {
         Send(bytes);
 
-        int CaseMeasure = 4;
-        byte[] received = Port.Read(CaseMeasure);
+        int readCount = 4;
+        byte[] received = Port.Read(readCount);
 
         converted = ConvertToVoltages(received);
       }
@@ -209,17 +209,17 @@ namespace Noise.DataAcquisition
 
       ready.Reset();
 
-      byte[] bytes1 = BitConverter.GetBytes(((ushort)samples));
-      byte[] bytes2 = new byte[5];
-      byte[] bytes3 = BitConverter.GetBytes((int)frequency);
+      byte[] sampleBytes = BitConverter.GetBytes(((ushort)samples));
+      byte[] parameters = new byte[5];
+      byte[] frequencyBytes = BitConverter.GetBytes((int)frequency);
 
-      bytes2[0] = (BitConverter.IsLittleEndian ? bytes3[2] : bytes3[1]);
-      bytes2[1] = (BitConverter.IsLittleEndian ? bytes3[1] : bytes3[2]);
-      bytes2[2] = (BitConverter.IsLittleEndian ? bytes3[0] : bytes3[3]);
-      bytes2[3] = (BitConverter.IsLittleEndian ? bytes1[1] : bytes1[0]);
-      bytes2[4] = (BitConverter.IsLittleEndian ? bytes1[0] : bytes1[1]);
+      parameters[0] = (BitConverter.IsLittleEndian ? frequencyBytes[2] : frequencyBytes[1]);
+      parameters[1] = (BitConverter.IsLittleEndian ? frequencyBytes[1] : frequencyBytes[2]);
+      parameters[2] = (BitConverter.IsLittleEndian ? frequencyBytes[0] : frequencyBytes[3]);
+      parameters[3] = (BitConverter.IsLittleEndian ? sampleBytes[1] : sampleBytes[0]);
+      parameters[4] = (BitConverter.IsLittleEndian ? sampleBytes[0] : sampleBytes[1]);
 
-      byte[] bytes = ConvertToBytes(MeasureSeriesCommand, bytes2);
+      byte[] bytes = ConvertToBytes(MeasureSeriesCommand, parameters);
       
       double[] returnValue;
 
@@ -411,21 +411,21 @@ namespace Noise.DataAcquisition
       ushort number = (ushort)Math.Min(65535d, Math.Max(0d, 32768d * (1D + (voltage / 5D))));
       double convertedVoltage = 5d * (((double)number / 32768D) - 1.0);
       
-      byte[] Param0 = BitConverter.GetBytes(number);
-      byte[] Param1 = new byte[2];
-      Param1[0] = (BitConverter.IsLittleEndian ? Param0[1] : Param0[0]);
-      Param1[1] = (BitConverter.IsLittleEndian ? Param0[0] : Param0[1]);
+      byte[] numberBytes = BitConverter.GetBytes(number);
+      byte[] parameters = new byte[2];
+      parameters[0] = (BitConverter.IsLittleEndian ? numberBytes[1] : numberBytes[0]);
+      parameters[1] = (BitConverter.IsLittleEndian ? numberBytes[0] : numberBytes[1]);
       byte[] bytes;
       
       switch (dac)
       {
       case Dac.Dac2:
-        bytes = ConvertToBytes(SetDac2Command, Param1);
+        bytes = ConvertToBytes(SetDac2Command, parameters);
         dacNumber = 1;
         break;
       case Dac.Dac1:
       default:
-        bytes = ConvertToBytes(SetDac1Command, Param1);
+        bytes = ConvertToBytes(SetDac1Command, parameters);
         dacNumber = 0;
         break;
       }

@@ -488,15 +488,15 @@ namespace Noise.DataAcquisition
         /// <returns>The bytes to send.</returns>
         protected byte[] ConvertToBytes(string command, byte[] parameters)
         {
-            byte[] cellA = Encoding.ASCII.GetBytes(command);
-            byte[] cellB = parameters != null ? new byte[cellA.Length + parameters.Length] : new byte[cellA.Length];
-            Array.Copy(cellA, cellB, cellA.Length);
+            byte[] commandBytes = Encoding.ASCII.GetBytes(command);
+            byte[] allBytes = parameters != null ? new byte[commandBytes.Length + parameters.Length] : new byte[commandBytes.Length];
+            Array.Copy(commandBytes, allBytes, commandBytes.Length);
             if (parameters != null)
             {
-                Array.Copy(parameters, 0, cellB, cellA.Length, parameters.Length);
+                Array.Copy(parameters, 0, allBytes, commandBytes.Length, parameters.Length);
             }
 
-            return cellB;
+            return allBytes;
         }
 
         /// <summary>

@@ -154,10 +154,10 @@ namespace RennoVex.SignalAnalysis
       if (xmlElement.Name != "Scale") throw new ArgumentException("Cannot load Scale data from a different xml element.");
       if (!xmlElement.HasChildNodes) return;
 
-      int intResult = -1;
+      int countResult = -1;
       double startResult = double.NaN;
       double endResult = double.NaN;
-      bool boolResult = false;
+      bool logarithmicResult = false;
       bool success = true;
 
       string nameResult = xmlElement.GetAttribute("name");
@@ -170,7 +170,7 @@ namespace RennoVex.SignalAnalysis
           switch (node.Name)
           {
             case "Count":
-              success &= int.TryParse(node.InnerXml, out intResult);
+              success &= int.TryParse(node.InnerXml, out countResult);
               break;
             case "StartValue":
               success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out startResult);
@@ -179,16 +179,16 @@ namespace RennoVex.SignalAnalysis
               success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out endResult);
               break;
             case "IsLogarithmic":
-              success &= bool.TryParse(node.InnerXml, out boolResult);
+              success &= bool.TryParse(node.InnerXml, out logarithmicResult);
               break;
           }
 
       if (success)
       {
-        count = intResult;
+        count = countResult;
         startValue = startResult;
         endValue = endResult;
-        isLogarithmic = boolResult;
+        isLogarithmic = logarithmicResult;
         increment = isLogarithmic ? System.Math.Pow(endValue / startValue, 1.0 / (count - 1)) : (endValue - startValue) / (count - 1);
         name = nameResult;
         unit = unitResult;

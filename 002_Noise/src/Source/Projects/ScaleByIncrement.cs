@@ -141,8 +141,8 @@ namespace RennoVex.SignalAnalysis
       if (xmlElement.Name != "Scale") throw new ArgumentException("Cannot load Scale data from a different xml element.");
       if (!xmlElement.HasChildNodes) return;
     
-      int intResult = -1;
-      double doubleResult = double.NaN;
+      int countResult = -1;
+      double incrementResult = double.NaN;
       double startResult = double.NaN;
       bool success = true;
 
@@ -156,20 +156,20 @@ namespace RennoVex.SignalAnalysis
           switch (node.Name)
           {
             case "Count":
-              success &= int.TryParse(node.InnerXml, out intResult);
+              success &= int.TryParse(node.InnerXml, out countResult);
               break;
             case "StartValue":
               success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out startResult);
               break;
             case "Increment":
-              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult);
+              success &= double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out incrementResult);
               break;
           }
 
       if (success)
       {
-        count = intResult;
-        increment = doubleResult;
+        count = countResult;
+        increment = incrementResult;
         startValue = startResult;
         name = nameResult;
         unit = unitResult;

@@ -11,9 +11,9 @@ namespace RennoVex.Core
             byte[] bytes = new byte[8 * list.Count];
             for (int i = 0; i < list.Count; i++)
             {
-                byte[] tmpBytes = System.BitConverter.GetBytes(list[i]);
-                for (int j = 0; j < tmpBytes.Length; j++)
-                    bytes[i * tmpBytes.Length + j] = tmpBytes[j];
+                byte[] valueBytes = System.BitConverter.GetBytes(list[i]);
+                for (int j = 0; j < valueBytes.Length; j++)
+                    bytes[i * valueBytes.Length + j] = valueBytes[j];
             }
             return bytes;
         }
@@ -66,12 +66,12 @@ namespace RennoVex.Core
         public static Mathematics.Complex[][] GetComplexMatrix(byte[] bytes, int rows, int columns)
         {
             Mathematics.Complex[][] cs = new Mathematics.Complex[rows][];
-            int k = 0;
-            int l = columns * 16;
+            int offset = 0;
+            int count = columns * 16;
             for (int i = 0; i < rows; i++)
             {
-                cs[i] = ConversionTools.GetComplexArray(bytes, k, l);
-                k += l;
+                cs[i] = ConversionTools.GetComplexArray(bytes, offset, count);
+                offset += count;
             }
             return cs;
         }

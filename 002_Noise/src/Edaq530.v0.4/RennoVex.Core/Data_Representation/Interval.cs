@@ -152,8 +152,8 @@ namespace RennoVex.Core
             {
                 double min = double.NaN, max = double.NaN;
                 bool incMin = false, incMax = false, valid = true;
-                string tmpName = xmlElement.GetAttribute("name");
-                string tmpUnit = xmlElement.GetAttribute("unit");
+                string name = xmlElement.GetAttribute("name");
+                string unit = xmlElement.GetAttribute("unit");
                 foreach (System.Xml.XmlNode node in xmlElement.ChildNodes)
                 {
                     if (node is System.Xml.XmlElement)
@@ -177,8 +177,8 @@ namespace RennoVex.Core
                     this.includeMinimum = incMin;
                     this.maximum = max;
                     this.includeMaximum = incMax;
-                    this.name = tmpName;
-                    this.unit = tmpUnit;
+                    this.name = name;
+                    this.unit = unit;
                 }
                 else
                 {
@@ -201,14 +201,14 @@ namespace RennoVex.Core
                 intervalNode.SetAttribute("name", this.name);
             if (!string.IsNullOrEmpty(this.unit))
                 intervalNode.SetAttribute("unit", this.unit);
-            System.Xml.XmlElement minNode = context.CreateElement("Minimum");
-            minNode.SetAttribute("included", this.includeMinimum.ToString());
-            minNode.InnerXml = this.minimum.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            intervalNode.AppendChild(minNode);
-            minNode = context.CreateElement("Maximum");
-            minNode.SetAttribute("included", this.includeMaximum.ToString());
-            minNode.InnerXml = this.maximum.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            intervalNode.AppendChild(minNode);
+            System.Xml.XmlElement boundNode = context.CreateElement("Minimum");
+            boundNode.SetAttribute("included", this.includeMinimum.ToString());
+            boundNode.InnerXml = this.minimum.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            intervalNode.AppendChild(boundNode);
+            boundNode = context.CreateElement("Maximum");
+            boundNode.SetAttribute("included", this.includeMaximum.ToString());
+            boundNode.InnerXml = this.maximum.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            intervalNode.AppendChild(boundNode);
             return intervalNode;
         }
     }
