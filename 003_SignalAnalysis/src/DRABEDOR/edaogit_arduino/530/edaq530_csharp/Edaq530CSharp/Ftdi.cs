@@ -355,7 +355,7 @@ namespace Noise.DataAcquisition
 		/// </summary>
 		public void DiscardInBuffer()
 		{
-			status = this.Purge(1);
+			status = this.Purge(FTDI.FT_PURGE.FT_PURGE_RX);
 			CheckStatus(true);
 		}
 
@@ -364,7 +364,7 @@ namespace Noise.DataAcquisition
 		/// </summary>
 		public void DiscardOutBuffer()
 		{
-			status = this.Purge(2);
+			status = this.Purge(FTDI.FT_PURGE.FT_PURGE_TX);
 			CheckStatus(true);
 		}
 
