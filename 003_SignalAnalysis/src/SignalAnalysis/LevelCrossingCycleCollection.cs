@@ -185,10 +185,10 @@ namespace RennoVex.SignalAnalysis
             downX = new double[downLength];
             downY = new double[downLength];
 
-            int paireCount = Math.Min(upLength, downLength);
+            int pairCount = Math.Min(upLength, downLength);
             int extras = Math.Max(upLength, downLength);
 
-            for ( int i = 0; i < paireCount; i++ )
+            for ( int i = 0; i < pairCount; i++ )
             {
                 last = this[i + startIndex];
                 if ( last.Start.Direction == LevelCrossingDirection.Up )
@@ -207,7 +207,7 @@ namespace RennoVex.SignalAnalysis
                 }
             }
 
-            for ( int i = paireCount; i < extras; i++ )
+            for ( int i = pairCount; i < extras; i++ )
             {
                 last = this[i + startIndex];
                 if ( last.Start.Direction == LevelCrossingDirection.Up )

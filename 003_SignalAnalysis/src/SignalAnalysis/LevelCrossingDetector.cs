@@ -226,13 +226,13 @@ namespace RennoVex.SignalAnalysis
             }
 
             bool result = false;
-            double bound1 = this.level - this.hysteresis;
-            double bound2 = this.level + this.hysteresis;
+            double lowerThreshold = this.level - this.hysteresis;
+            double upperThreshold = this.level + this.hysteresis;
             levelCrossing = null;
 
-            if ( value > bound2 )
+            if ( value > upperThreshold )
             {
-                if ( this.lastValue < bound1 ) // Below Downlimit
+                if ( this.lastValue < lowerThreshold ) // Below Downlimit
                 {
                     this.upBegun = false;
                     this.downBegun = false;
@@ -241,7 +241,7 @@ namespace RennoVex.SignalAnalysis
                     result = true;
                     levelCrossing = this.GetCrossing(time, value, LevelCrossingDirection.Up);
                 }
-                else if ( this.lastValue <= bound2 ) // Between Downlimit and Uplimit
+                else if ( this.lastValue <= upperThreshold ) // Between Downlimit and Uplimit
                 {
                     if ( this.upBegun )
                     {
@@ -259,9 +259,9 @@ namespace RennoVex.SignalAnalysis
                     }
                 }
             }
-            else if ( value <= bound2 && value >= bound1 ) // Between Downlimit and Uplimit
+            else if ( value <= upperThreshold && value >= lowerThreshold ) // Between Downlimit and Uplimit
             {
-                if ( this.lastValue > bound2 ) // Above Uplimit
+                if ( this.lastValue > upperThreshold ) // Above Uplimit
                 {
                     this.upBegun = false;
                     this.downBegun = true;
@@ -270,7 +270,7 @@ namespace RennoVex.SignalAnalysis
                     result = false;
                     levelCrossing = null;
                 }
-                else if ( this.lastValue < bound1 ) // Below Downlimit
+                else if ( this.lastValue < lowerThreshold ) // Below Downlimit
                 {
                     this.upBegun = true;
                     this.downBegun = false;
@@ -280,9 +280,9 @@ namespace RennoVex.SignalAnalysis
                     levelCrossing = null;
                 }
             }
-            else if ( value < bound1 ) // Below Downlimit
+            else if ( value < lowerThreshold ) // Below Downlimit
             {
-                if ( this.lastValue > bound2 ) // Above Uplimit
+                if ( this.lastValue > upperThreshold ) // Above Uplimit
                 {
                     this.upBegun = false;
                     this.downBegun = false;
@@ -291,7 +291,7 @@ namespace RennoVex.SignalAnalysis
                     result = true;
                     levelCrossing = this.GetCrossing(time, value, LevelCrossingDirection.Down);
                 }
-                else if ( this.lastValue >= bound1 ) // Between Downlimit and Uplimit
+                else if ( this.lastValue >= lowerThreshold ) // Between Downlimit and Uplimit
                 {
                     if ( this.downBegun )
                     {
@@ -326,12 +326,10 @@ namespace RennoVex.SignalAnalysis
         protected LevelCrossing GetCrossing(double time, double value, LevelCrossingDirection direction)
         {
             double slope = ( value - this.oldValue ) / ( time - this.oldTime );
-            double interlaceTime = this.oldTime + ( this.level - this.oldValue ) / slope;
-            double interlaceValue = this.oldValue + ( interlaceTime - this.oldTime ) * slope;
+            double timeOfCrossing = this.oldTime + ( this.level - this.oldValue ) / slope;
+            double valueOfCrossing = this.oldValue + ( timeOfCrossing - this.oldTime ) * slope;
 
-            LevelCrossing lvl = new LevelCrossing(interlaceTime, interlaceValue, direction);
-
-            return lvl;
+            return new LevelCrossing(timeOfCrossing, valueOfCrossing, direction);
         }
         /// <summary>
         /// Method invoked when the <see cref="LevelCrossingDetector.CyclesUpdated"/> event is raised.

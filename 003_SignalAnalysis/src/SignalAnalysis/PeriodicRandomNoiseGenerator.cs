@@ -69,7 +69,7 @@ namespace RennoVex.SignalAnalysis
                 throw new InvalidOperationException("Cannot generate signal: frequency scale is null.");
             }
 
-            double tc;
+            double sum;
             double period = 2 * Math.PI;
 
             Signal result = new Signal(this.timeScale, new double[this.timeScale.Count]);
@@ -80,12 +80,12 @@ namespace RennoVex.SignalAnalysis
 
             for ( int t = 0; t < this.timeScale.Count; t++ )
             {
-                tc = 0;
+                sum = 0;
                 for ( int f = 0; f < this.frequencyScale.Count; f++ )
                 {
-                    tc += Math.Sin(period * this.frequencyScale[f] * this.timeScale[t] + phases[f]);
+                    sum += Math.Sin(period * this.frequencyScale[f] * this.timeScale[t] + phases[f]);
                 }
-                result[t] = tc;
+                result[t] = sum;
             }
 
             return result;

@@ -205,10 +205,10 @@ namespace RennoVex.SignalAnalysis
             {
                 if ( xmlElement.HasChildNodes )
                 {
-                    int intResult = -1;
-                    double doubleResult1 = double.NaN;
-                    double doubleResult2 = double.NaN;
-                    bool boolResult = false;
+                    int parsedCount = -1;
+                    double parsedStartValue = double.NaN;
+                    double parsedEndValue = double.NaN;
+                    bool parsedIsLogarithmic = false;
                     bool success = true;
 
                     string name = xmlElement.GetAttribute("name");
@@ -221,16 +221,16 @@ namespace RennoVex.SignalAnalysis
                             switch ( node.Name )
                             {
                                 case "Count":
-                                    success &= Int32.TryParse(node.InnerXml, out intResult);
+                                    success &= Int32.TryParse(node.InnerXml, out parsedCount);
                                     break;
                                 case "StartValue":
-                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult1);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedStartValue);
                                     break;
                                 case "EndValue":
-                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult2);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedEndValue);
                                     break;
                                 case "IsLogarithmic":
-                                    success &= Boolean.TryParse(node.InnerXml, out boolResult);
+                                    success &= Boolean.TryParse(node.InnerXml, out parsedIsLogarithmic);
                                     break;
                                 default:
                                     break;
@@ -240,10 +240,10 @@ namespace RennoVex.SignalAnalysis
 
                     if ( success )
                     {
-                        this.count = intResult;
-                        this.startValue = doubleResult1;
-                        this.endValue = doubleResult2;
-                        this.isLogarithmic = boolResult;
+                        this.count = parsedCount;
+                        this.startValue = parsedStartValue;
+                        this.endValue = parsedEndValue;
+                        this.isLogarithmic = parsedIsLogarithmic;
                         this.increment = isLogarithmic ?   Math.Pow(endValue / startValue, 1.0 / ( count - 1 )) : ( endValue - startValue ) / ( count - 1 );
                         this.name = name;
                         this.unit = unit;

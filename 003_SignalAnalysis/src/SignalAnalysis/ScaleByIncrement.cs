@@ -189,9 +189,9 @@ namespace RennoVex.SignalAnalysis
             {
                 if ( xmlElement.HasChildNodes )
                 {
-                    int intResult = -1;
-                    double doubleResult1 = double.NaN;
-                    double doubleResult2 = double.NaN;
+                    int parsedCount = -1;
+                    double parsedStartValue = double.NaN;
+                    double parsedIncrement = double.NaN;
                     bool success = true;
 
                     string name = xmlElement.GetAttribute("name");
@@ -204,13 +204,13 @@ namespace RennoVex.SignalAnalysis
                             switch ( node.Name )
                             {
                                 case "Count":
-                                    success &= Int32.TryParse(node.InnerXml, out intResult);
+                                    success &= Int32.TryParse(node.InnerXml, out parsedCount);
                                     break;
                                 case "StartValue":
-                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult1);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedStartValue);
                                     break;
                                 case "Increment":
-                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleResult2);
+                                    success &= Double.TryParse(node.InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedIncrement);
                                     break;
                                 default:
                                     break;
@@ -220,9 +220,9 @@ namespace RennoVex.SignalAnalysis
 
                     if ( success )
                     {
-                        this.count = intResult;
-                        this.increment = doubleResult2;
-                        this.startValue = doubleResult1;
+                        this.count = parsedCount;
+                        this.increment = parsedIncrement;
+                        this.startValue = parsedStartValue;
                         this.name = name;
                         this.unit = unit;
                     }

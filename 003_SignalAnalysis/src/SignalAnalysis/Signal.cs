@@ -373,12 +373,12 @@ namespace RennoVex.SignalAnalysis
         /// <summary>
         /// Divides a <see cref="Signal"/> by a <see cref="System.Double"/> object.
         /// </summary>
-        /// <param name="divisor">The <see cref="System.Double"/> dividend.</param>
+        /// <param name="dividend">The <see cref="System.Double"/> dividend.</param>
         /// <param name="signal">The <see cref="Signal"/> divisor.</param>
         /// <returns>A <see cref="Signal"/> containing the quotient of both objects.</returns>
-        public static Signal operator /(double divisor, Signal signal)
+        public static Signal operator /(double dividend, Signal signal)
         {
-            return divisor * signal.Reciprocal();
+            return dividend * signal.Reciprocal();
         }
     }
 }
